@@ -1,0 +1,12 @@
+namespace Velbedex.Core.Models
+{
+    /// <summary>
+    /// OAuth client identifiers per platform, read from QR data.
+    /// </summary>
+    public class DeviceOauths
+    {
+        public string IOS { get; set; }
+
+        public string Android { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+using MvvmCross.Core.ViewModels;
+
+namespace Velbedex.Core.ViewModels
+{
+    public class ClearHistoryPresentationHint : MvxPresentationHint
+    {
+    }
+}

@@ -1,0 +1,35 @@
+using System;
+using Android.Content;
+using Android.Widget;
+
+namespace Velbedex.Droid.Views.Controls
+{
+    public class AddQuestionToolbar : LinearLayout
+    {
+        public AddQuestionToolbar(Context context) : base(context)
+        {
+            Init();
+        }
+
+        public AddQuestionToolbar(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs)
+        {
+            Init();
+        }
+
+        public AddQuestionToolbar(Context context, Android.Util.IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
+        {
+            Init();
+        }
+
+        protected AddQuestionToolbar(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+            Init();
+        }
+
+        protected void Init()
+        {
+            var inflater = (Android.Views.LayoutInflater)(Context.GetSystemService("layout_inflater"));
+            LinearLayout linearLayout = (LinearLayout)inflater.Inflate(Resource.Layout.AddQuestionToolbar, this);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Velbedex.Droid.Views
+{
+    interface IHandleBack
+    {
+        bool BackPressed();
+    }
+}
