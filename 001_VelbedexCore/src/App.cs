@@ -6,6 +6,7 @@ using MvvmCross.Platform.IoC;
 using Acr.Settings;
 using MvvmCross.Platform;
 using Velbedex.Core.Managers.General;
+using Velbedex.Core.Contracts.Managers;
 using PCLAppConfig;
 
 namespace Velbedex.Core
@@ -41,9 +42,9 @@ namespace Velbedex.Core
 
             Mvx.RegisterSingleton<ISettings>(Settings.Local);
             
-            // Registered by concrete type, because resolving SyncManager directly would not find
-            // an interface registration.
-            Mvx.LazyConstructAndRegisterSingleton<SyncManager, SyncManager>();
+            // Resolving SyncManager directly finds no interface registration, so the concrete type
+            // is registered to return the same instance that serves the manager interfaces.
+            Mvx.LazyConstructAndRegisterSingleton<SyncManager>(() => (SyncManager)Mvx.Resolve<IQuestionManager>());
 
             // The resource name must match the embedded app.config, or initialisation gets no
             // stream.

@@ -101,7 +101,7 @@ namespace Velbedex.Core.Helpers
         /// Stream items carry no solutions or comments, so an existing record keeps its own lists.
         /// Only this mapping copies the read, update and follow flags.
         /// </summary>
-        internal static QuestionLocalModel ToLocalQuestionStreamModel(this QuestionStreamApiModel question, QuestionLocalModel oldModel)
+        internal static QuestionLocalModel ToLocalQuestionStreamModel(this QuestionStreamApiModel question, QuestionLocalModel oldModel = null)
         {
             if (question == null)
             {
@@ -320,7 +320,7 @@ namespace Velbedex.Core.Helpers
         /// The response's User goes into UserUrl, not User, so an existing User object on
         /// oldSolution is left untouched.
         /// </summary>
-        internal static SolutionLocalModel ToLocalSolutionResponseModel(this SolutionResponseApiModel solution, SolutionLocalModel oldSolution)
+        internal static SolutionLocalModel ToLocalSolutionResponseModel(this SolutionResponseApiModel solution, SolutionLocalModel oldSolution = null)
         {
             if (solution == null)
             {
@@ -386,7 +386,7 @@ namespace Velbedex.Core.Helpers
         /// Despite its name, oldSolution is the comment record that is updated in place. User goes
         /// to UserUrl, as for solutions.
         /// </summary>
-        internal static CommentLocalModel ToLocalCreateCommentResponseModel(this CreateCommentResponseApiModel comment, CommentLocalModel oldSolution)
+        internal static CommentLocalModel ToLocalCreateCommentResponseModel(this CreateCommentResponseApiModel comment, CommentLocalModel oldSolution = null)
         {
             if (comment == null)
             {

@@ -78,7 +78,7 @@ namespace Velbedex.Core.Repositories
 		public async Task<IEnumerable<CommentLocalModel>> GetNewCommentsAsunc()
 		{
 			var comments = await Connection.Table<CommentsStorageModel>()
-				.Where(q => q.SyncStatus == SyncStatusEnum.Added)
+				.Where(q => q.SyncStatus == SyncStatusEnum.New)
 				.ToListAsync();
 
 			var result = new List<CommentLocalModel>();

@@ -81,7 +81,7 @@ namespace Velbedex.Core.Repositories
         {
             // Only Removed rows are left out, so New, Draft, Updated, Deleted and Synchronized
             // questions are all returned.
-            var storageQuestions = await this.Connection.Table<QuestionsStorageModel>().Where(q => q.SyncStatus != SyncStatusEnum.Removed).ToListAsync();
+            var storageQuestions = await this.Connection.Table<QuestionsStorageModel>().Where(q => q.SyncStatus != SyncStatusEnum.Deleted).ToListAsync();
 
             var result = new List<QuestionLocalModel>();
 

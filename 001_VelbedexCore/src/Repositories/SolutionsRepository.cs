@@ -72,7 +72,7 @@ namespace Velbedex.Core.Repositories {
 
     public async Task<IEnumerable<SolutionLocalModel>> GetUpdatedSolutionsAsunc() {
       var results = new List<SolutionLocalModel>();
-      var questions = await Connection.Table<SolutionsStorageModel>().Where(q => (int) q.SyncStatus == (int) SyncStatusEnum.ReadyForUpdate).ToListAsync();
+      var questions = await Connection.Table<SolutionsStorageModel>().Where(q => (int) q.SyncStatus == (int) SyncStatusEnum.Updated).ToListAsync();
       if (questions == null)
         return results;
       foreach (var question in questions) {

@@ -6,7 +6,6 @@ using Velbedex.Core.Models;
 using System.Net.Http;
 using System.Collections.Generic;
 using Plugin.Connectivity;
-using Velbedex.Core.Exceptions;
 using Velbedex.Core.Contracts.Managers;
 
 namespace Velbedex.Core.Services
@@ -73,7 +72,7 @@ namespace Velbedex.Core.Services
             var uriString = $"{_settings.BaseUrl}clients";
             var uri = new Uri(uriString);
 
-            return await PostWithoutDataAsync(uri, data: identifierData, withAuth: true);
+            return await PostWithoutDataAsync(uri, payload: identifierData, useAuthHeader: true);
         }
 
         //For basic auth
@@ -472,7 +471,7 @@ namespace Velbedex.Core.Services
             var uriString = $"{_settings.BaseUrl}questions/{questionId}/forward";
             var uri = new Uri(uriString);
 
-            return await PostWithoutDataAsync(uri, data: model, withAuth: true);
+            return await PostWithoutDataAsync(uri, payload: model, useAuthHeader: true);
         }
 
         /// <summary>
@@ -505,7 +504,7 @@ namespace Velbedex.Core.Services
             var uri = new Uri(uriString);
 
             // Posts with no body at all; the view is recorded from the URL alone.
-            return await PostWithoutDataAsync(uri, data: null, withAuth: true);
+            return await PostWithoutDataAsync(uri, payload: null, useAuthHeader: true);
         }
 
         /// <summary>
@@ -517,7 +516,7 @@ namespace Velbedex.Core.Services
             var uriString = $"{_settings.BaseUrl}questions/{questionId}/request-validation";
             var uri = new Uri(uriString);
 
-            return await PutWithoutDataAsync(uri, withAuth: true);
+            return await PutWithoutDataAsync(uri, useAuthHeader: true);
         }
 
         public async Task<RequestValidationResponseApiModel> GetRequestedValidationForSolution(int questionId)
@@ -535,7 +534,7 @@ namespace Velbedex.Core.Services
             var uriString = $"{_settings.BaseUrl}questions/{recordId}/share";
             var uri = new Uri(uriString);
 
-            return await PostWithoutDataAsync(uri, data: model, withAuth: true);
+            return await PostWithoutDataAsync(uri, payload: model, useAuthHeader: true);
         }
 
         public async Task<HttpResponse> ShareSolution(int recordId, ShareApiModel model)
@@ -543,7 +542,7 @@ namespace Velbedex.Core.Services
             var uriString = $"{_settings.BaseUrl}solutions/{recordId}/share";
             var uri = new Uri(uriString);
 
-            return await PostWithoutDataAsync(uri, data: model, withAuth: true);
+            return await PostWithoutDataAsync(uri, payload: model, useAuthHeader: true);
         }
 
         //For basic auth
@@ -556,7 +555,7 @@ namespace Velbedex.Core.Services
             model.ApiKey = "YOUR_API_KEY";
 
             // Sent without auth, because this call is what produces the token.
-            var response = await PostAsync<AuthorisationModel>(uri, model, withAuth: false);
+            var response = await PostAsync<AuthorisationModel>(uri, model, useAuthHeader: false);
 
             return RequestResult(response);
         }
@@ -567,7 +566,7 @@ namespace Velbedex.Core.Services
             var uriString = $"{_settings.BaseUrl}heartbeat";
             var uri = new Uri(uriString);
 
-            var response = await PutWithoutDataAsync(uri, withAuth: true);
+            var response = await PutWithoutDataAsync(uri, useAuthHeader: true);
 
             RequestResult(response);
         }

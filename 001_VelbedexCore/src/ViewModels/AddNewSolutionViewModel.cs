@@ -21,7 +21,7 @@ using Newtonsoft.Json;
 
 namespace Velbedex.Core.ViewModels
 {
-    public class AddNewSolutionViewModel : MvxViewModel, IUserMentioning
+    public partial class AddNewSolutionViewModel : MvxViewModel, IUserMentioning
     {
         private readonly ISolutionsManager _solutionsManager;
         private readonly IUserDialogs _userDialogs;

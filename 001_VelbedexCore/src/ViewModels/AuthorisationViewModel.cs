@@ -5,6 +5,7 @@ using Acr.UserDialogs;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;
 using Newtonsoft.Json;
+using PCLAppConfig;
 using Velbedex.Core.Contracts.Managers;
 using Velbedex.Core.Contracts.Services;
 using Velbedex.Core.Enums;
@@ -51,8 +52,8 @@ namespace Velbedex.Core.ViewModels
 
             await Task.Run(async () =>
             {
-                _settings.ShortBaseUrl = "https://sandbox.vendor.example/";
-                _settings.BaseUrl = "https://sandbox.vendor.example/api/v1/";
+                _settings.ShortBaseUrl = ConfigurationManager.AppSettings["SimpleLoginUrl"] + "/";
+                _settings.BaseUrl = ConfigurationManager.AppSettings["SimpleLoginUrl"] + "/api/v1/";
 
                 var appSettings = await _velbedexApiService.GetAppSettings();
 

@@ -10,7 +10,6 @@ using Velbedex.Core.Enums;
 using Velbedex.Core.Managers.General;
 using Velbedex.Core.Models;
 using Velbedex.Core.Models.LocalModels;
-using Velbedex.Core.Resources.Converters;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -1414,12 +1413,12 @@ namespace Velbedex.Core.ViewModels
                 // nothing, so the value is false.
                 bool placeholderContainsOnlyHtml = !string.IsNullOrEmpty(Regex.Replace(_descriptionText, regex, string.Empty));
 
-                // An img or video span combined with remaining text gives HtmlWithImages, and
-                // media alone gives ImagesOnly. Without media, remaining text gives Html,
-                // otherwise TextOnly. Empty text therefore maps to TextOnly.
+                // An img or video span combined with remaining text gives MediaAndText, and
+                // media alone gives Media. Without media, remaining text gives Text, otherwise
+                // None. Empty text therefore maps to None.
                 DescriptionContentType = DescriptionText.Contains("<img") || DescriptionText.Contains("<span class=\"fr-video") ?
-                    placeholderContainsOnlyHtml ? HtmlContentType.HtmlWithImages : HtmlContentType.ImagesOnly :
-                         placeholderContainsOnlyHtml ? HtmlContentType.Html : HtmlContentType.TextOnly;
+                    placeholderContainsOnlyHtml ? HtmlContentType.MediaAndText : HtmlContentType.Media :
+                         placeholderContainsOnlyHtml ? HtmlContentType.Text : HtmlContentType.None;
 
                 this.RaisePropertyChanged(() => this.EmptyDescription);
                 this.RaisePropertyChanged(() => this.DescriptionPlaceholder);

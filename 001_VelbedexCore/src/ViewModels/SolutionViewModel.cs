@@ -17,10 +17,8 @@ using Velbedex.Core.Models;
 using Velbedex.Core.Models.LocalModels;
 using Velbedex.Core.Models.NavigationParameters;
 using Velbedex.Core.Models.UiModels;
-using Velbedex.Core.Services.Cache;
 using Velbedex.Core.Contracts.Repositories;
 using Velbedex.Core.Models.NavigationParameters.Add;
-using Velbedex.Core.Utils.Navigation;
 
 namespace Velbedex.Core.ViewModels
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using MvvmCross.Platform;
 using Plugin.Connectivity;
+using Velbedex.Core.Contracts.Managers;
 using Velbedex.Core.Contracts.Repositories;
 using Velbedex.Core.Contracts.Services;
 using Velbedex.Core.Enums;
@@ -19,7 +20,7 @@ namespace Velbedex.Core.Managers.General
     /// server rows by an int RemoteId, and each row carries a SyncStatusEnum that tells later
     /// passes what still has to be sent.
     /// </summary>
-    public class SyncManager
+    public class SyncManager : ICommentManager, IQuestionManager, ISolutionsManager, IUsersManager
     {
         private readonly TimeSpan DEFAULT_SYNC_INTERVAL = TimeSpan.FromMinutes(10);
         private readonly TimeSpan SYNC_INTERVAL_AFTER_PROBLEM = TimeSpan.FromMinutes(1);
@@ -181,7 +182,7 @@ namespace Velbedex.Core.Managers.General
         /// <summary>
         /// Returns null both when offline and when the server reports no earlier request.
         /// </summary>
-        public async Task<DateTime?> GetRequestValidationForSolution(int questionId)
+        public async Task<DateTime?> GetRequestValidationResponse(int questionId)
         {
             if (!CrossConnectivity.Current.IsConnected)
             {
@@ -1180,6 +1181,17 @@ namespace Velbedex.Core.Managers.General
         }
 
         /// <summary>
+        /// The stream takes a filter or a query, not both: a blank query gives the filtered stream,
+        /// any other query is searched and the filter is ignored.
+        /// </summary>
+        public async Task<IEnumerable<QuestionLocalModel>> SearchQuestionsWithFilterAsync(string query, string filter = "", int offset = 0, int limit = 50)
+        {
+            return string.IsNullOrWhiteSpace(query)
+                ? await GetQuestionsAsync(filter, offset, limit)
+                : await SearchQuestionsAsync(query, offset, limit);
+        }
+
+        /// <summary>
         /// Mirrors DeleteCommentAsync for questions. A local delete also removes the question's
         /// solutions and comments.
         /// </summary>
@@ -1438,7 +1450,7 @@ namespace Velbedex.Core.Managers.General
         /// Server errors are swallowed, and the stored user is returned either way. This can be
         /// stale or absent if never fetched.
         /// </summary>
-        public async Task<UserModel> GetMyInfoAsync()
+        public async Task<UserModel> GetUserInfoAsync()
         {
             if (CrossConnectivity.Current.IsConnected)
             {
@@ -1452,7 +1464,7 @@ namespace Velbedex.Core.Managers.General
             return await Mvx.Resolve<IUserRepository>().GetUserAsunc();
         }
 
-        internal async Task<IEnumerable<UserModel>> GetUserListAsync(string query)
+        public async Task<IEnumerable<UserModel>> GetUserListAsync(string query)
         {
             var usersResult = await _service.GetUsersListAsync(query);
 
@@ -1463,7 +1475,7 @@ namespace Velbedex.Core.Managers.General
         /// questionId does not affect the request; this overload returns the same list as the one
         /// above.
         /// </summary>
-        internal async Task<IEnumerable<UserModel>> GetUserListAsync(string query, int questionId)
+        public async Task<IEnumerable<UserModel>> GetUserListAsync(string query, int questionId)
         {
             var usersResult = await _service.GetUsersListAsync(query);
 
@@ -1492,7 +1504,7 @@ namespace Velbedex.Core.Managers.General
             result.AddRange(
                 question.Comments.Where(c => c.User != null).Select(c => c.User).ToList());
 
-            var me = await GetMyInfoAsync();
+            var me = await GetUserInfoAsync();
 
             result = result.Distinct(new UserComparer()).Where(user => user.Id != me.Id).ToList();
 

@@ -14,7 +14,6 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using Velbedex.Core.Models;
-using Velbedex.Core.Auxiliaries;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,0 +1,6 @@
+namespace Velbedex.Core.Contracts.ViewModels
+{
+    public interface IModalView
+    {
+    }
+}

@@ -1,0 +1,259 @@
+// Stand-in for the phone's screens (MvvmCross's Android presenter and views): loads each
+// requested view model the MvvmCross way, keeps a back stack, prints the shown screen and runs
+// the user's commands on it.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Input;
+using MvvmCross.Core.ViewModels;
+using MvvmCross.Core.Views;
+using MvvmCross.Platform;
+using Plugin.Connectivity;
+using Velbedex.Core.ViewModels;
+
+namespace VelbedexHost
+{
+    public class Presenter : IMvxViewDispatcher
+    {
+        private readonly Phone _phone;
+        private readonly List<IMvxViewModel> _stack = new List<IMvxViewModel>();
+        private readonly HashSet<IMvxViewModel> _startedTabs = new HashSet<IMvxViewModel>();
+
+        public Presenter(Phone phone)
+        {
+            _phone = phone;
+        }
+
+        public IMvxViewModel Current
+        {
+            get { lock (_stack) return _stack.LastOrDefault(); }
+        }
+
+        public bool ShowViewModel(MvxViewModelRequest request)
+        {
+            var viewModel = MvxViewModelLoader.LoadViewModel(request);
+            lock (_stack)
+            {
+                _stack.Add(viewModel);
+            }
+            Print();
+            return true;
+        }
+
+        public bool ChangePresentation(MvxPresentationHint hint)
+        {
+            switch (hint)
+            {
+                case MvxClosePresentationHint close:
+                    lock (_stack)
+                    {
+                        _stack.Remove(close.ViewModelToClose);
+                    }
+                    Print();
+                    return true;
+                case ClearHistoryPresentationHint _:
+                    lock (_stack)
+                    {
+                        _stack.Clear();
+                    }
+                    Mvx.Resolve<IMvxAppStart>().Start();
+                    return true;
+                case DeepLinkPresentationHint deepLink:
+                    foreach (var item in deepLink.List)
+                    {
+                        ShowViewModel(new MvxViewModelRequest
+                        {
+                            ViewModelType = item.ViewModel,
+                            ParameterValues = MvxViewModelLoader.ToSimplePropertyDictionary(item.Parameter)
+                        });
+                    }
+                    return true;
+                case DiscoverPresentationHint _:
+                    lock (_stack)
+                    {
+                        var main = _stack.FindLastIndex(vm => vm is MainViewModel);
+                        if (main < 0)
+                        {
+                            return false;
+                        }
+                        _stack.RemoveRange(main + 1, _stack.Count - main - 1);
+                    }
+                    OpenTab(nameof(MainViewModel.QuestionsViewModel));
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        /// <summary>
+        /// Opens a view model the main screen holds, as the Android main view does.
+        /// </summary>
+        public void OpenTab(string name)
+        {
+            var main = Current as MainViewModel ?? throw new InvalidOperationException("Tabs are on the main screen.");
+            var property = typeof(MainViewModel).GetProperty(name) ?? typeof(MainViewModel).GetProperty(name + "ViewModel");
+            var tab = (IMvxViewModel)property.GetValue(main);
+            main.IsNotificationViewSelected = tab is NotificationsViewModel;
+            lock (_stack)
+            {
+                _stack.Add(tab);
+            }
+            if (_startedTabs.Add(tab))
+            {
+                tab.Start();
+            }
+            Print();
+        }
+
+        public void Back()
+        {
+            lock (_stack)
+            {
+                if (_stack.Count > 1)
+                {
+                    if (_stack[_stack.Count - 2] is MainViewModel main)
+                    {
+                        main.IsNotificationViewSelected = false;
+                    }
+                    _stack.RemoveAt(_stack.Count - 1);
+                }
+            }
+            Print();
+        }
+
+        /// <summary>
+        /// One line of the user's: show | set PROPERTY VALUE | run COMMAND [LIST INDEX | TEXT] |
+        /// open TAB | back | offline | online.
+        /// </summary>
+        public void Execute(string line)
+        {
+            var words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            try
+            {
+                switch (words.FirstOrDefault())
+                {
+                    case null:
+                    case "show":
+                        Print();
+                        break;
+                    case "set":
+                        var property = Current.GetType().GetProperty(words[1]);
+                        property.SetValue(Current, MvxViewModelLoader.Parse(words.Length > 2 ? words[2] : "", property.PropertyType));
+                        break;
+                    case "run":
+                        var command = (ICommand)Current.GetType().GetProperty(words[1]).GetValue(Current);
+                        command.Execute(words.Length > 2 ? Argument(words[2]) : null);
+                        break;
+                    case "open":
+                        OpenTab(words[1]);
+                        break;
+                    case "back":
+                        Back();
+                        break;
+                    case "offline":
+                    case "online":
+                        ((Connectivity)CrossConnectivity.Current).IsConnected = words[0] == "online";
+                        _phone.Output.WriteLine($"[network] {words[0]}");
+                        break;
+                    default:
+                        _phone.Output.WriteLine("Commands: show | set PROPERTY VALUE | run COMMAND [LIST INDEX | TEXT] | open TAB | back | offline | online | quit");
+                        break;
+                }
+            }
+            catch (Exception exception)
+            {
+                _phone.Output.WriteLine($"[host] {exception.GetBaseException().Message}");
+            }
+        }
+
+        /// <summary>
+        /// "LIST N" is item N of the screen's list LIST; anything else is the text itself.
+        /// </summary>
+        private object Argument(string text)
+        {
+            var words = text.Split(' ');
+            if (words.Length == 2 && int.TryParse(words[1], out var index)
+                && Current.GetType().GetProperty(words[0])?.GetValue(Current) is IEnumerable list && !(list is string))
+            {
+                return list.Cast<object>().ElementAt(index - 1);
+            }
+            return text;
+        }
+
+        public void Print()
+        {
+            var viewModel = Current;
+            if (viewModel == null)
+            {
+                return;
+            }
+            var output = new List<string> { $"== {viewModel.GetType().Name} ==" };
+            var commands = new List<string>();
+            foreach (var property in viewModel.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (typeof(ICommand).IsAssignableFrom(property.PropertyType))
+                {
+                    commands.Add(property.Name);
+                }
+                else if (typeof(IMvxViewModel).IsAssignableFrom(property.PropertyType))
+                {
+                    output.Add($"  tab {property.Name}");
+                }
+                else if (property.GetIndexParameters().Length == 0)
+                {
+                    try
+                    {
+                        output.AddRange(Describe(property.Name, property.GetValue(viewModel)));
+                    }
+                    catch (Exception exception)
+                    {
+                        output.Add($"  {property.Name}: ({exception.GetBaseException().Message})");
+                    }
+                }
+            }
+            output.Add("  commands: " + string.Join(", ", commands));
+            _phone.Output.WriteLine(string.Join(Environment.NewLine, output));
+        }
+
+        private static IEnumerable<string> Describe(string name, object value)
+        {
+            if (value is IEnumerable list && !(value is string))
+            {
+                var items = list.Cast<object>().ToList();
+                yield return $"  {name}: {items.Count} items";
+                for (var i = 0; i < items.Count; i++)
+                {
+                    yield return $"    {i + 1}. {Text(items[i])}";
+                }
+            }
+            else
+            {
+                yield return $"  {name}: {Text(value)}";
+            }
+        }
+
+        /// <summary>
+        /// A value as text; an object as its simple properties.
+        /// </summary>
+        private static string Text(object value)
+        {
+            if (value == null)
+            {
+                return "null";
+            }
+            var type = value.GetType();
+            if (type.IsPrimitive || type.IsEnum || value is string || value is DateTime || value is decimal)
+            {
+                var text = Convert.ToString(value, CultureInfo.InvariantCulture);
+                return text.Length > 160 ? text.Substring(0, 160) + "…" : text;
+            }
+            var simple = MvxViewModelLoader.ToSimplePropertyDictionary(value)
+                .Where(pair => !string.IsNullOrEmpty(pair.Value))
+                .Select(pair => $"{pair.Key}={Text(pair.Value)}");
+            return "{" + string.Join("; ", simple) + "}";
+        }
+    }
+}
