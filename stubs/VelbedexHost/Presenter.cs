@@ -35,6 +35,11 @@ namespace VelbedexHost
         public bool ShowViewModel(MvxViewModelRequest request)
         {
             var viewModel = MvxViewModelLoader.LoadViewModel(request);
+            if (viewModel is MainViewModel main)
+            {
+                // The main view's badge of unread notifications.
+                main.UnreadedNotificationCountChanged += (sender, count) => _phone.Output.WriteLine($"[badge] {count ?? "none"}");
+            }
             lock (_stack)
             {
                 _stack.Add(viewModel);
@@ -126,7 +131,7 @@ namespace VelbedexHost
 
         /// <summary>
         /// One line of the user's: show | set PROPERTY VALUE | run COMMAND [LIST INDEX | TEXT] |
-        /// open TAB | back | offline | online.
+        /// open TAB | back | more | offline | online.
         /// </summary>
         public void Execute(string line)
         {
@@ -153,19 +158,37 @@ namespace VelbedexHost
                     case "back":
                         Back();
                         break;
+                    case "more":
+                        LoadMore();
+                        break;
                     case "offline":
                     case "online":
                         ((Connectivity)CrossConnectivity.Current).IsConnected = words[0] == "online";
                         _phone.Output.WriteLine($"[network] {words[0]}");
                         break;
                     default:
-                        _phone.Output.WriteLine("Commands: show | set PROPERTY VALUE | run COMMAND [LIST INDEX | TEXT] | open TAB | back | offline | online | quit");
+                        _phone.Output.WriteLine("Commands: show | set PROPERTY VALUE | run COMMAND [LIST INDEX | TEXT] | open TAB | back | more | offline | online | quit");
                         break;
                 }
             }
             catch (Exception exception)
             {
                 _phone.Output.WriteLine($"[host] {exception.GetBaseException().Message}");
+            }
+        }
+
+        /// <summary>
+        /// What the Android lists do when scrolled to their end.
+        /// </summary>
+        private void LoadMore()
+        {
+            if (Current is QuestionsViewModel questions)
+            {
+                questions.LoadMoreQuestions(questions.SelectedCategory.RequestString).ContinueWith(_ => Print());
+            }
+            else
+            {
+                ((ICommand)Current.GetType().GetProperty("LoadMoreCommand").GetValue(Current)).Execute(null);
             }
         }
 
