@@ -1029,8 +1029,8 @@ namespace Velbedex.Core.ViewModels
             ShowViewModel<QuestionViewModel>(
                 new
                 {
-                    questionLocalId = item.LocalId,
-                    questionRemoteId = item.RemoteId
+                    questionId = item.LocalId,
+                    remoteId = item.RemoteId
                 });
         }
 

@@ -119,7 +119,7 @@ namespace Velbedex.Core.ViewModels
                                     new NavigationModel
                                     {
                                         ViewModel = typeof(QuestionViewModel),
-                                        Parameter = new {QuestionId = questionId, QuestionRemoteId = question.RemoteId}
+                                        Parameter = new {questionId = questionId, remoteId = question.RemoteId}
                                     },
                                     new NavigationModel
                                     {
@@ -150,13 +150,13 @@ namespace Velbedex.Core.ViewModels
                             }).Wait();
                             if (comment == null) break;
                             // A comment made on the question itself opens only the question page,
-                            // with the comment's id passed as SolutionId.
+                            // with the comment's id passed as commentId.
                             if (comment.RefersToQuestion)
                             {
                                 ShowViewModel<QuestionViewModel>(new
                                 {
-                                    QuestionId = questionId,
-                                    SolutionId = comment.LocalId
+                                    questionId = questionId,
+                                    commentId = comment.LocalId
                                 });
                                 break;
                             }
@@ -177,7 +177,7 @@ namespace Velbedex.Core.ViewModels
                                     new NavigationModel
                                     {
                                         ViewModel = typeof(QuestionViewModel),
-                                        Parameter = new {QuestionId = questionId, SolutionId = comment.LocalId}
+                                        Parameter = new {questionId = questionId, commentId = comment.LocalId}
                                     },
                                     new NavigationModel
                                     {
@@ -208,7 +208,7 @@ namespace Velbedex.Core.ViewModels
                         default:
                             if (!string.IsNullOrWhiteSpace(questionId))
                             {
-                                ShowViewModel<QuestionViewModel>(new {QuestionId = questionId, SolutionId = string.Empty});
+                                ShowViewModel<QuestionViewModel>(new {questionId = questionId, commentId = string.Empty});
                             }
                             break;
                     }
@@ -286,7 +286,7 @@ namespace Velbedex.Core.ViewModels
                 var questionId = question.LocalId;
                 if (!string.IsNullOrWhiteSpace(questionId))
                 {
-                    ShowViewModel<QuestionViewModel>(new { QuestionId = questionId, SolutionId = string.Empty });
+                    ShowViewModel<QuestionViewModel>(new { questionId = questionId, commentId = string.Empty });
                 }
                 return;
             }

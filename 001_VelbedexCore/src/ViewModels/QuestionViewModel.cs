@@ -227,8 +227,8 @@ namespace Velbedex.Core.ViewModels
                 {
                     this.ShowViewModel<ShareViewModel>(new
                     {
-                        questionId = _questionRemoteId,
-                        remoteId = true
+                        id = _questionRemoteId,
+                        isQuestion = true
                     });
                 }));
             }
@@ -270,7 +270,7 @@ namespace Velbedex.Core.ViewModels
                         IconName = "ico_share",
                         Command = new MvxCommand(async () =>
                          {
-                             this.ShowViewModel<ShareViewModel>(new { questionId = _questionRemoteId, remoteId = true });
+                             this.ShowViewModel<ShareViewModel>(new { id = _questionRemoteId, isQuestion = true });
                              IsMenuOpen = false;
                          })
                     }
@@ -615,10 +615,10 @@ namespace Velbedex.Core.ViewModels
                             this.ShowViewModel<AddNewSolutionViewModel>(new
                             {
                                 questionId = _questionId,
-                                isEdit = true,
+                                isEditing = true,
                                 solutionId = selectedSolution.LocalId,
-                                solutionText = selectedSolution.Description,
-                                questionTitle = QuestionTitle,
+                                text = selectedSolution.Description,
+                                title = QuestionTitle,
                                 attachments = JsonConvert.SerializeObject(selectedSolution.Attachments)
                             });
                             _isNavigating = false;
@@ -632,11 +632,11 @@ namespace Velbedex.Core.ViewModels
                         this.ShowViewModel<AddNewCommentPageViewModel>(new
                         {
                             questionId = _questionId,
-                            isEdit = true,
-                            isFromQuestion = true,
+                            isEditing = true,
+                            isQuestion = true,
                             commentId = comment.LocalId,
-                            commentText = comment.Description,
-                            questionTitle = QuestionTitle
+                            text = comment.Description,
+                            title = QuestionTitle
                         });
 
                         _isNavigating = false;
@@ -697,9 +697,9 @@ namespace Velbedex.Core.ViewModels
             this.ShowViewModel<AddNewSolutionViewModel>(new
             {
                 questionId = _questionId,
-                isEdit = false,
+                isEditing = false,
                 solutionId = string.Empty,
-                questionTitle = QuestionTitle,
+                title = QuestionTitle,
                 attachments = string.Empty
             });
             _isNavigating = false;
@@ -711,8 +711,9 @@ namespace Velbedex.Core.ViewModels
             this.ShowViewModel<AddNewCommentPageViewModel>(new
             {
                 questionId = _questionId,
-                isEdit = true,
-                questionTitle = QuestionTitle
+                isQuestion = true,
+                isEditing = false,
+                title = QuestionTitle
             });
             _isNavigating = false;
         }
@@ -1227,7 +1228,7 @@ namespace Velbedex.Core.ViewModels
                 });
 
                 IsMenuOpen = false;
-                this.ShowViewModel<AskQuestionViewModel>(new { model = serializedModel, isEdit = true });
+                this.ShowViewModel<AskQuestionViewModel>(new { question = serializedModel, isEditing = true });
                 _isNavigating = false;
             }
         }

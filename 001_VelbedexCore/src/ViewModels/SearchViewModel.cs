@@ -555,7 +555,7 @@ namespace Velbedex.Core.ViewModels
             // Clears the local update marker before opening the question. The question page
             // receives ids rather than the model itself.
             item.HasUpdates = false;
-            ShowViewModel<QuestionViewModel>(new { localId = item.LocalId, remoteId = item.RemoteId });
+            ShowViewModel<QuestionViewModel>(new { questionId = item.LocalId, remoteId = item.RemoteId });
         }
 
         /// <summary>
