@@ -60,12 +60,17 @@ namespace VelbedexHost
                     Print();
                     return true;
                 case ClearHistoryPresentationHint _:
+                    // Back to the sign-in screen, as after a sign-out: a failed token refresh
+                    // leaves the token in place, so the app start would open the main screen again.
                     lock (_stack)
                     {
+                        if (_stack.Count == 1 && _stack[0] is AuthorisationViewModel)
+                        {
+                            return true;
+                        }
                         _stack.Clear();
                     }
-                    Mvx.Resolve<IMvxAppStart>().Start();
-                    return true;
+                    return ShowViewModel(new MvxViewModelRequest { ViewModelType = typeof(AuthorisationViewModel) });
                 case DeepLinkPresentationHint deepLink:
                     foreach (var item in deepLink.List)
                     {
