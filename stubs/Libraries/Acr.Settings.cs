@@ -69,9 +69,21 @@ namespace Acr.Settings
             }
         }
 
+        /// <summary>
+        /// Written aside and moved in place, so a program started on the same folder meanwhile
+        /// never reads a half-written file.
+        /// </summary>
         private void Save()
         {
-            File.WriteAllText(_path, JsonConvert.SerializeObject(_values, Formatting.Indented));
+            File.WriteAllText(_path + ".tmp", JsonConvert.SerializeObject(_values, Formatting.Indented));
+            if (File.Exists(_path))
+            {
+                File.Replace(_path + ".tmp", _path, null);
+            }
+            else
+            {
+                File.Move(_path + ".tmp", _path);
+            }
         }
     }
 }

@@ -130,7 +130,7 @@ namespace VelbedexHost
         }
 
         /// <summary>
-        /// One line of the user's: show | set PROPERTY VALUE | run COMMAND [LIST INDEX | TEXT] |
+        /// One line of the user's: show | set PROPERTY VALUE | set PROPERTY LIST N | run COMMAND [LIST INDEX | TEXT] |
         /// open TAB | back | more | offline | online.
         /// </summary>
         public void Execute(string line)
@@ -146,7 +146,10 @@ namespace VelbedexHost
                         break;
                     case "set":
                         var property = Current.GetType().GetProperty(words[1]);
-                        property.SetValue(Current, MvxViewModelLoader.Parse(words.Length > 2 ? words[2] : "", property.PropertyType));
+                        // "LIST N" selects item N of a list, as a tap on a list row sets the bound selection.
+                        var item = words.Length > 2 && property.PropertyType != typeof(string) ? Argument(words[2]) : null;
+                        property.SetValue(Current, item != null && property.PropertyType.IsInstanceOfType(item)
+                            ? item : MvxViewModelLoader.Parse(words.Length > 2 ? words[2] : "", property.PropertyType));
                         break;
                     case "run":
                         var command = (ICommand)Current.GetType().GetProperty(words[1]).GetValue(Current);
@@ -167,7 +170,7 @@ namespace VelbedexHost
                         _phone.Output.WriteLine($"[network] {words[0]}");
                         break;
                     default:
-                        _phone.Output.WriteLine("Commands: show | set PROPERTY VALUE | run COMMAND [LIST INDEX | TEXT] | open TAB | back | more | offline | online | quit");
+                        _phone.Output.WriteLine("Commands: show | set PROPERTY VALUE | set PROPERTY LIST N | run COMMAND [LIST INDEX | TEXT] | open TAB | back | more | offline | online | quit");
                         break;
                 }
             }
