@@ -79,8 +79,8 @@ namespace Velbedex.Core.Repositories
 
         public async Task<IEnumerable<QuestionLocalModel>> GetAllQuestionsAsunc()
         {
-            // Only Removed rows are left out, so New, Draft, Updated, Deleted and Synchronized
-            // questions are all returned.
+            // Only rows marked Deleted are left out, so New, Draft, WaitForPublishing, Updated
+            // and Synchronized questions are all returned.
             var storageQuestions = await this.Connection.Table<QuestionsStorageModel>().Where(q => q.SyncStatus != SyncStatusEnum.Deleted).ToListAsync();
 
             var result = new List<QuestionLocalModel>();
@@ -152,8 +152,9 @@ namespace Velbedex.Core.Repositories
 
         public async Task<IEnumerable<QuestionLocalModel>> GetDraftQuestionsAsunc()
         {
-            // Drafts are listed apart from new and updated questions.
-            var storageQuestions = await this.Connection.Table<QuestionsStorageModel>().Where(q => q.SyncStatus == SyncStatusEnum.Draft).ToListAsync();
+            // Questions published while offline wait for publishing; they are listed apart from
+            // new and updated questions.
+            var storageQuestions = await this.Connection.Table<QuestionsStorageModel>().Where(q => q.SyncStatus == SyncStatusEnum.WaitForPublishing).ToListAsync();
             
             var result = new List<QuestionLocalModel>();
 
@@ -201,11 +202,12 @@ namespace Velbedex.Core.Repositories
             var storageQuestion = await this.Connection.Table<QuestionsStorageModel>().Where(q => q.LocalId == questionId).FirstOrDefaultAsync();
             if (storageQuestion != null)
             {
-                // Solutions are removed first, with the comments repository passed along, and then
-                // the comments under this question id. Nothing is removed when no question row has
-                // this LocalId.
+                // Solutions are removed first, with the comments repository passed along, then
+                // the comments under this question id, then the question row itself. Nothing is
+                // removed when no question row has this LocalId.
                 await solutionsRepository.DeleteSolutionsAsunc(questionId, commentsRepository);
                 await commentsRepository.DeleteCommentsAsunc(questionId);
+                await this.Connection.QueryAsync<QuestionsStorageModel>(string.Format("delete from {0} where LocalId = ?", typeof(QuestionsStorageModel).Name), questionId);
             }
         }
 

@@ -104,10 +104,12 @@ namespace Velbedex.Core.Managers.General
             }
             await Task.Run(async () =>
             {
-                // When offline the pass ends without restarting the timer, and _syncing is never
-                // set.
+                // When offline the pass ends at once and is tried again after the shorter
+                // interval; _syncing is never set.
                 if (!CrossConnectivity.Current.IsConnected)
                 {
+                    _timer.Interval = SYNC_INTERVAL_AFTER_PROBLEM;
+                    _timer.Start();
                     return;
                 }
                 _syncing = true;
