@@ -12,6 +12,7 @@ using MvvmCross.Core.ViewModels;
 using MvvmCross.Core.Views;
 using MvvmCross.Platform;
 using Plugin.Connectivity;
+using Velbedex.Core.Contracts.ViewModels;
 using Velbedex.Core.ViewModels;
 
 namespace VelbedexHost
@@ -40,6 +41,15 @@ namespace VelbedexHost
                 // The main view's badge of unread notifications.
                 main.UnreadedNotificationCountChanged += (sender, count) => _phone.Output.WriteLine($"[badge] {count ?? "none"}");
             }
+            // The snackbars of the question and solution views.
+            if (viewModel is QuestionViewModel question)
+            {
+                question.ShowSnackbar += text => _phone.Output.WriteLine($"[snackbar] {text}");
+            }
+            if (viewModel is SolutionViewModel solution)
+            {
+                solution.ShowSnackbar += text => _phone.Output.WriteLine($"[snackbar] {text}");
+            }
             lock (_stack)
             {
                 _stack.Add(viewModel);
@@ -58,6 +68,8 @@ namespace VelbedexHost
                         _stack.Remove(close.ViewModelToClose);
                     }
                     Print();
+                    // As the Android back: the screen below gets the closed screen's BackParameter.
+                    (Current as INavigateBack)?.NavigateBack((close.ViewModelToClose as INavigateBack)?.BackParameter);
                     return true;
                 case ClearHistoryPresentationHint _:
                     lock (_stack)

@@ -713,11 +713,28 @@ namespace Velbedex.Core.Managers.General
             return questionLocal;
         }
 
+        private static readonly System.Threading.SemaphoreSlim QuestionCompleteGate = new System.Threading.SemaphoreSlim(1, 1);
+
         /// <summary>
         /// Overload keyed by local id. Returns an empty model, not null, for an unknown id. Unlike
-        /// the int overload, it does not restore comment local ids after saving.
+        /// the int overload, it does not restore comment local ids after saving. One load at a
+        /// time: the question and solution screens a notification opens together load the same
+        /// question, and interleaved delete-then-insert writes lose its stored solutions.
         /// </summary>
         public async Task<QuestionLocalModel> GetQuestionCompleteAsync(string id)
+        {
+            await QuestionCompleteGate.WaitAsync();
+            try
+            {
+                return await LoadQuestionCompleteAsync(id);
+            }
+            finally
+            {
+                QuestionCompleteGate.Release();
+            }
+        }
+
+        private async Task<QuestionLocalModel> LoadQuestionCompleteAsync(string id)
         {
             var questionLocal = await _questionsRepository.GetQuestionAsunc(id);
 
