@@ -71,7 +71,17 @@ namespace Acr.Settings
 
         private void Save()
         {
-            File.WriteAllText(_path, JsonConvert.SerializeObject(_values, Formatting.Indented));
+            // Written aside and moved in, so a second start reading the file never sees it half
+            // written.
+            File.WriteAllText(_path + ".tmp", JsonConvert.SerializeObject(_values, Formatting.Indented));
+            if (File.Exists(_path))
+            {
+                File.Replace(_path + ".tmp", _path, null);
+            }
+            else
+            {
+                File.Move(_path + ".tmp", _path);
+            }
         }
     }
 }

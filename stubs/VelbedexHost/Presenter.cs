@@ -12,6 +12,7 @@ using MvvmCross.Core.ViewModels;
 using MvvmCross.Core.Views;
 using MvvmCross.Platform;
 using Plugin.Connectivity;
+using Velbedex.Core.Contracts.ViewModels;
 using Velbedex.Core.ViewModels;
 
 namespace VelbedexHost
@@ -53,11 +54,17 @@ namespace VelbedexHost
             switch (hint)
             {
                 case MvxClosePresentationHint close:
+                    bool revealed;
                     lock (_stack)
                     {
+                        revealed = _stack.LastOrDefault() == close.ViewModelToClose;
                         _stack.Remove(close.ViewModelToClose);
                     }
                     Print();
+                    if (revealed)
+                    {
+                        NavigatedBack(close.ViewModelToClose);
+                    }
                     return true;
                 case ClearHistoryPresentationHint _:
                     lock (_stack)
@@ -115,6 +122,7 @@ namespace VelbedexHost
 
         public void Back()
         {
+            IMvxViewModel left = null;
             lock (_stack)
             {
                 if (_stack.Count > 1)
@@ -123,10 +131,24 @@ namespace VelbedexHost
                     {
                         main.IsNotificationViewSelected = false;
                     }
+                    left = _stack[_stack.Count - 1];
                     _stack.RemoveAt(_stack.Count - 1);
                 }
             }
             Print();
+            if (left != null)
+            {
+                NavigatedBack(left);
+            }
+        }
+
+        /// <summary>
+        /// As the Android main view's back (a screen's Close goes through it too): the screen
+        /// returned to gets the left screen's BackParameter.
+        /// </summary>
+        private void NavigatedBack(IMvxViewModel left)
+        {
+            (Current as INavigateBack)?.NavigateBack((left as INavigateBack)?.BackParameter, false);
         }
 
         /// <summary>
@@ -149,8 +171,15 @@ namespace VelbedexHost
                         property.SetValue(Current, MvxViewModelLoader.Parse(words.Length > 2 ? words[2] : "", property.PropertyType));
                         break;
                     case "run":
-                        var command = (ICommand)Current.GetType().GetProperty(words[1]).GetValue(Current);
-                        command.Execute(words.Length > 2 ? Argument(words[2]) : null);
+                        var target = Current.GetType().GetProperty(words[1]).GetValue(Current);
+                        if (!(target is ICommand) && target is IEnumerable menu && words.Length > 2 && int.TryParse(words[2], out var item))
+                        {
+                            // A tap on item N of a menu list runs the item's own command.
+                            var tapped = menu.Cast<object>().ElementAt(item - 1);
+                            ((ICommand)tapped.GetType().GetProperty("Command").GetValue(tapped)).Execute(null);
+                            break;
+                        }
+                        ((ICommand)target).Execute(words.Length > 2 ? Argument(words[2]) : null);
                         break;
                     case "open":
                         OpenTab(words[1]);

@@ -179,11 +179,12 @@ namespace Velbedex.Core.Repositories
 
 					// Everything stored through this method is marked Synchronized, so any pending
 					// Added, Updated or Deleted state on a matched row is replaced. A comment with
-					// no local id and no stored match gets a new GUID.
+					// no local id and no stored match gets a new GUID, kept on the model too so the
+					// caller's copy can be edited or deleted.
 					var commentStorageModel = new CommentsStorageModel
 					{
 						RemoteId = comment.RemoteId,
-						LocalId = !string.IsNullOrWhiteSpace(comment.LocalId) ? comment.LocalId : Guid.NewGuid().ToString(),
+						LocalId = comment.LocalId = !string.IsNullOrWhiteSpace(comment.LocalId) ? comment.LocalId : Guid.NewGuid().ToString(),
 						PostId = comment.PostId,
 						LastSyncDateTimeUtc = DateTime.UtcNow,
 						SyncStatus = SyncStatusEnum.Synchronized,

@@ -1135,16 +1135,15 @@ namespace Velbedex.Core.ViewModels
         }
 
         /// <summary>
-        /// Pull-to-refresh reload from the local store by local id only. The first fetch sits
-        /// outside the try, so a failure there is not handled by this method's catch.
+        /// Pull-to-refresh reload by local id only.
         /// </summary>
         public async Task ReloadData()
         {
             IsRefreshing = true;
-            QuestionLocalModel localQuestion = await _questionManager.GetQuestionCompleteAsync(_questionId);
-            _questionRemoteId = localQuestion.RemoteId;
             try
             {
+                QuestionLocalModel localQuestion = await _questionManager.GetQuestionCompleteAsync(_questionId);
+                _questionRemoteId = localQuestion.RemoteId;
                 // The spinner stops as soon as the local data has arrived, before the lists are
                 // rebuilt.
                 IsRefreshing = false;

@@ -714,8 +714,7 @@ namespace Velbedex.Core.Managers.General
         }
 
         /// <summary>
-        /// Overload keyed by local id. Returns an empty model, not null, for an unknown id. Unlike
-        /// the int overload, it does not restore comment local ids after saving.
+        /// Overload keyed by local id. Returns an empty model, not null, for an unknown id.
         /// </summary>
         public async Task<QuestionLocalModel> GetQuestionCompleteAsync(string id)
         {
