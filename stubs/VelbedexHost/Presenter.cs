@@ -63,13 +63,17 @@ namespace VelbedexHost
             switch (hint)
             {
                 case MvxClosePresentationHint close:
+                    bool revealed;
                     lock (_stack)
                     {
+                        revealed = _stack.LastOrDefault() == close.ViewModelToClose;
                         _stack.Remove(close.ViewModelToClose);
                     }
                     Print();
-                    // As the Android back: the screen below gets the closed screen's BackParameter.
-                    (Current as INavigateBack)?.NavigateBack((close.ViewModelToClose as INavigateBack)?.BackParameter);
+                    if (revealed)
+                    {
+                        NavigatedBack(close.ViewModelToClose);
+                    }
                     return true;
                 case ClearHistoryPresentationHint _:
                     // Back to the sign-in screen, as after a sign-out: a failed token refresh
@@ -132,6 +136,7 @@ namespace VelbedexHost
 
         public void Back()
         {
+            IMvxViewModel left = null;
             lock (_stack)
             {
                 if (_stack.Count > 1)
@@ -140,10 +145,24 @@ namespace VelbedexHost
                     {
                         main.IsNotificationViewSelected = false;
                     }
+                    left = _stack[_stack.Count - 1];
                     _stack.RemoveAt(_stack.Count - 1);
                 }
             }
             Print();
+            if (left != null)
+            {
+                NavigatedBack(left);
+            }
+        }
+
+        /// <summary>
+        /// As the Android main view's back (a screen's Close goes through it too): the screen
+        /// returned to gets the left screen's BackParameter.
+        /// </summary>
+        private void NavigatedBack(IMvxViewModel left)
+        {
+            (Current as INavigateBack)?.NavigateBack((left as INavigateBack)?.BackParameter, false);
         }
 
         /// <summary>
@@ -169,8 +188,15 @@ namespace VelbedexHost
                             ? item : MvxViewModelLoader.Parse(words.Length > 2 ? words[2] : "", property.PropertyType));
                         break;
                     case "run":
-                        var command = (ICommand)Current.GetType().GetProperty(words[1]).GetValue(Current);
-                        command.Execute(words.Length > 2 ? Argument(words[2]) : null);
+                        var target = Current.GetType().GetProperty(words[1]).GetValue(Current);
+                        if (!(target is ICommand) && target is IEnumerable menu && words.Length > 2 && int.TryParse(words[2], out var index))
+                        {
+                            // A tap on item N of a menu list runs the item's own command.
+                            var tapped = menu.Cast<object>().ElementAt(index - 1);
+                            ((ICommand)tapped.GetType().GetProperty("Command").GetValue(tapped)).Execute(null);
+                            break;
+                        }
+                        ((ICommand)target).Execute(words.Length > 2 ? Argument(words[2]) : null);
                         break;
                     case "open":
                         OpenTab(words[1]);

@@ -718,10 +718,9 @@ namespace Velbedex.Core.Managers.General
         private static readonly System.Threading.SemaphoreSlim QuestionCompleteGate = new System.Threading.SemaphoreSlim(1, 1);
 
         /// <summary>
-        /// Overload keyed by local id. Returns an empty model, not null, for an unknown id. Unlike
-        /// the int overload, it does not restore comment local ids after saving. One load at a
-        /// time: the question and solution screens a notification opens together load the same
-        /// question, and interleaved delete-then-insert writes lose its stored solutions.
+        /// Overload keyed by local id. Returns an empty model, not null, for an unknown id. One load
+        /// at a time: the question and solution screens a notification opens together load the
+        /// same question, and interleaved delete-then-insert writes lose its stored solutions.
         /// </summary>
         public async Task<QuestionLocalModel> GetQuestionCompleteAsync(string id)
         {
