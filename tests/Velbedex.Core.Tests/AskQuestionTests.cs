@@ -18,8 +18,8 @@ namespace Velbedex.Core.Tests
         [Fact]
         public async Task AskWithTagsAndAttachmentPublishes()
         {
-            var bruno = await StreamSetup.SignIn(_server, 2);
-            await bruno.Ask("Which sealant for the flange?", "flange");
+            var bruno = await Api.As(_server, 2);
+            await bruno.Ask("Which sealant for the flange?", tags: "flange");
 
             var run = Run.Start(_server);
             await run.SignIn(1);
@@ -61,8 +61,8 @@ namespace Velbedex.Core.Tests
         [Fact]
         public async Task AskFromSearchTakesSuggestedTagsAndPublishes()
         {
-            var bruno = await StreamSetup.SignIn(_server, 2);
-            await bruno.Ask("Gearbox runs hot", "gearbox");
+            var bruno = await Api.As(_server, 2);
+            await bruno.Ask("Gearbox runs hot", tags: "gearbox");
 
             var run = Run.Start(_server);
             var main = await run.SignIn(1);

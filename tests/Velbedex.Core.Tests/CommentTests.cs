@@ -18,9 +18,9 @@ namespace Velbedex.Core.Tests
         [Fact]
         public async Task CommentsOnQuestionAndSolutionAreAddedEditedAndDeleted()
         {
-            var bruno = await ServerApi.SignIn(_server, 2);
+            var bruno = await Api.As(_server, 2);
             var title = "Fan vibration " + Guid.NewGuid().ToString("N").Substring(0, 6);
-            var questionId = await bruno.Ask(title, "<p>Shakes at full speed.</p>");
+            var questionId = await bruno.Ask(title, "<p>Shakes at full speed.</p>", "maintenance");
             await bruno.Solve(questionId, "<p>Balance the blades.</p>");
 
             var run = Run.Start(_server);
@@ -83,10 +83,10 @@ namespace Velbedex.Core.Tests
         [Fact]
         public async Task OwnCommentsMadeElsewhereCanBeDeletedAtTheFirstOpen()
         {
-            var bruno = await ServerApi.SignIn(_server, 2);
-            var anna = await ServerApi.SignIn(_server, 1);
+            var bruno = await Api.As(_server, 2);
+            var anna = await Api.As(_server, 1);
             var title = "Belt wear " + Guid.NewGuid().ToString("N").Substring(0, 6);
-            var questionId = await bruno.Ask(title, "<p>Frays in a week.</p>");
+            var questionId = await bruno.Ask(title, "<p>Frays in a week.</p>", "maintenance");
             var solutionId = await bruno.Solve(questionId, "<p>Align the pulleys.</p>");
             await anna.Comment($"questions/{questionId}", "<p>Same here.</p>");
             await anna.Comment($"solutions/{solutionId}", "<p>Which tool?</p>");

@@ -1,13 +1,7 @@
-using System;
 using System.Collections;
-using System.Collections.Generic;
-using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Reflection;
-using System.Text;
 using System.Threading.Tasks;
 using MvvmCross.Platform;
-using Newtonsoft.Json.Linq;
 using PCLAppConfig;
 using Velbedex.Core.Contracts.Managers;
 using Velbedex.Core.ViewModels;
@@ -28,12 +22,9 @@ namespace Velbedex.Core.Tests
         public async Task BadgeHeartbeatAndTitleLength()
         {
             // Another user shares a question with user 4 first.
-            using (var http = await SignedInClient(2))
-            {
-                var question = JObject.Parse(await Send(http, HttpMethod.Post, "/api/v1/questions", "{\"title\":\"Pump leaks\"}"));
-                await Send(http, HttpMethod.Put, $"/api/v1/questions/{question["id"]}/publish", "");
-                await Send(http, HttpMethod.Post, $"/api/v1/questions/{question["id"]}/share", "{\"recipients\":[4]}");
-            }
+            var bruno = await Api.As(_server, 2);
+            var question = await bruno.Ask("Pump leaks");
+            await bruno.Send("POST", $"questions/{question}/share", new { recipients = new[] { 4 } });
             var run = Run.Start(_server);
 
             await run.SignIn(4);
@@ -96,26 +87,6 @@ namespace Velbedex.Core.Tests
         {
             var store = _server.App.Services.GetService(typeof(VelbedexServerApp).Assembly.GetType("VelbedexServer.Store"));
             return (IDictionary)store.GetType().GetField("Heartbeats", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(store);
-        }
-
-        private async Task<HttpClient> SignedInClient(int userId)
-        {
-            var http = new HttpClient { BaseAddress = new Uri(_server.Url) };
-            var code = (string)JObject.Parse(_server.QrText(userId))["oauth"]["Android"];
-            var reply = await http.PostAsync("/auth/oauth2/token", new FormUrlEncodedContent(new Dictionary<string, string>
-            {
-                ["code"] = code, ["grant_type"] = "authorization_code", ["client_id"] = "velbedex-mobile-app"
-            }));
-            var token = (string)JObject.Parse(await reply.Content.ReadAsStringAsync())["access_token"];
-            http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
-            return http;
-        }
-
-        private static async Task<string> Send(HttpClient http, HttpMethod method, string path, string json)
-        {
-            var reply = await http.SendAsync(new HttpRequestMessage(method, path) { Content = new StringContent(json, Encoding.UTF8, "application/json") });
-            reply.EnsureSuccessStatusCode();
-            return await reply.Content.ReadAsStringAsync();
         }
     }
 }

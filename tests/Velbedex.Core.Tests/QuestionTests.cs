@@ -1,13 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
 using MvvmCross.Core.ViewModels;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using Velbedex.Core.Enums;
 using Velbedex.Core.ViewModels;
 using Xunit;
@@ -26,9 +21,9 @@ namespace Velbedex.Core.Tests
         [Fact]
         public async Task ReadQuestionMarksNewAndUpdatedFollowsAndRefreshes()
         {
-            var bruno = await ServerApi.SignIn(_server, 2);
+            var bruno = await Api.As(_server, 2);
             var title = "Pump noise " + Guid.NewGuid().ToString("N").Substring(0, 6);
-            var questionId = await bruno.Ask(title, "<p>It hums at night.</p>");
+            var questionId = await bruno.Ask(title, "<p>It hums at night.</p>", "maintenance");
             var oldSolution = await bruno.Solve(questionId, "<p>Check the bearing.</p>");
 
             var run = Run.Start(_server);
@@ -43,7 +38,7 @@ namespace Velbedex.Core.Tests
             Assert.True(question.IsFollowing);
 
             await Task.Delay(20);
-            await bruno.Send(HttpMethod.Put, $"solutions/{oldSolution}", new { description = "<p>Check the bearing first.</p>" });
+            await bruno.Send("PUT", $"solutions/{oldSolution}", new { description = "<p>Check the bearing first.</p>" });
             await bruno.Solve(questionId, "<p>Or the fan.</p>");
             await bruno.Comment($"questions/{questionId}", "<p>Since when?</p>");
 
@@ -64,9 +59,9 @@ namespace Velbedex.Core.Tests
         [Fact]
         public async Task OwnQuestionIsEditedThenDeletedFromItsMenu()
         {
-            var anna = await ServerApi.SignIn(_server, 1);
+            var anna = await Api.As(_server, 1);
             var title = "Valve leaks " + Guid.NewGuid().ToString("N").Substring(0, 6);
-            await anna.Ask(title, "<p>Drops under the valve.</p>");
+            await anna.Ask(title, "<p>Drops under the valve.</p>", "maintenance");
 
             var run = Run.Start(_server);
             await run.SignIn(1);
@@ -95,9 +90,9 @@ namespace Velbedex.Core.Tests
         [Fact]
         public async Task TappedAttachmentIsDownloadedAfterYes()
         {
-            var bruno = await ServerApi.SignIn(_server, 2);
+            var bruno = await Api.As(_server, 2);
             var title = "Wiring plan " + Guid.NewGuid().ToString("N").Substring(0, 6);
-            var questionId = await bruno.Ask(title, "<p>See the plan.</p>");
+            var questionId = await bruno.Ask(title, "<p>See the plan.</p>", "maintenance");
             var bytes = Enumerable.Range(0, 3000).Select(i => (byte)(i * 7)).ToArray();
             await bruno.Upload($"questions/{questionId}/attachments", "plan.bin", bytes);
 
@@ -155,75 +150,6 @@ namespace Velbedex.Core.Tests
         public static int MenuItem(QuestionViewModel question, string text)
         {
             return question.MenuItems.FindIndex(m => m.Text == text) + 1;
-        }
-    }
-
-    /// <summary>
-    /// Setup only: another user's part done straight on the server stand-in's API, with a token
-    /// from the QR code exchange.
-    /// </summary>
-    internal sealed class ServerApi
-    {
-        private readonly HttpClient _http;
-
-        private ServerApi(HttpClient http)
-        {
-            _http = http;
-        }
-
-        public static async Task<ServerApi> SignIn(Server server, int userId)
-        {
-            var qr = JObject.Parse(server.QrText(userId));
-            var reply = await new HttpClient().PostAsync(server.Url + "/auth/oauth2/token", new FormUrlEncodedContent(new Dictionary<string, string>
-            {
-                ["code"] = (string)qr["oauth"]["Android"],
-                ["grant_type"] = "authorization_code",
-                ["client_id"] = "velbedex-mobile-app",
-                ["redirect_uri"] = server.Url + "/auth/app/jsonp-mobile-auth-helper"
-            }));
-            var token = (string)JObject.Parse(await reply.Content.ReadAsStringAsync())["access_token"];
-            var http = new HttpClient { BaseAddress = new Uri(server.Url + "/api/v1/") };
-            http.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
-            return new ServerApi(http);
-        }
-
-        public async Task<JObject> Send(HttpMethod method, string path, object body = null)
-        {
-            var request = new HttpRequestMessage(method, path);
-            if (body != null)
-            {
-                request.Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
-            }
-            var reply = await _http.SendAsync(request);
-            var text = await reply.Content.ReadAsStringAsync();
-            Assert.True(reply.IsSuccessStatusCode, $"{method} {path}: {text}");
-            return JObject.Parse(text);
-        }
-
-        public async Task<int> Ask(string title, string description)
-        {
-            var id = (int)(await Send(HttpMethod.Post, "questions", new { title, description, tag_relations = new[] { new { tag = "maintenance" } } }))["id"];
-            await Send(HttpMethod.Put, $"questions/{id}/publish");
-            return id;
-        }
-
-        public async Task<int> Solve(int questionId, string description)
-        {
-            var id = (int)(await Send(HttpMethod.Post, $"questions/{questionId}/solutions", new { description }))["id"];
-            await Send(HttpMethod.Put, $"solutions/{id}/publish");
-            return id;
-        }
-
-        public async Task Upload(string path, string name, byte[] bytes)
-        {
-            var form = new MultipartFormDataContent { { new ByteArrayContent(bytes), "file", name } };
-            var reply = await _http.PostAsync(path, form);
-            Assert.True(reply.IsSuccessStatusCode, await reply.Content.ReadAsStringAsync());
-        }
-
-        public async Task<int> Comment(string post, string description)
-        {
-            return (int)(await Send(HttpMethod.Post, $"{post}/comments", new { description }))["id"];
         }
     }
 }

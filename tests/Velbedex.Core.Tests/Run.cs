@@ -1,9 +1,15 @@
-// Test helpers: the server stand-in started in-process on 127.0.0.1, and a run of the program
-// as the host stand-in starts it, with a fresh data folder.
+// Test helpers: the server stand-in started in-process on 127.0.0.1, a run of the program
+// as the host stand-in starts it, with a fresh data folder, and other users' setup through the
+// server's API.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Reflection;
+using System.Text;
+using System.Text.Json;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using MvvmCross.Core.ViewModels;
@@ -106,6 +112,108 @@ namespace Velbedex.Core.Tests
                 }
                 await Task.Delay(50);
             }
+        }
+    }
+
+    /// <summary>
+    /// Setup only: another seed user's part, through the server stand-in's HTTP API with a token
+    /// from the QR code exchange.
+    /// </summary>
+    public sealed class Api
+    {
+        private readonly HttpClient _http;
+
+        private Api(Server server, string token)
+        {
+            _http = new HttpClient { BaseAddress = new Uri(server.Url + "/api/v1/") };
+            _http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
+        }
+
+        public static async Task<Api> As(Server server, int userId)
+        {
+            return new Api(server, await Token(server, server.QrText(userId)));
+        }
+
+        /// <summary>
+        /// Exchanges the code of a QR text for an access token, which uses the code up.
+        /// </summary>
+        public static async Task<string> Token(Server server, string qrText)
+        {
+            var code = JsonDocument.Parse(qrText).RootElement.GetProperty("oauth").GetProperty("Android").GetString();
+            using var http = new HttpClient();
+            var reply = await http.PostAsync(server.Url + "/auth/oauth2/token", new FormUrlEncodedContent(new Dictionary<string, string>
+            {
+                ["code"] = code,
+                ["grant_type"] = "authorization_code",
+                ["client_id"] = VelbedexServerApp.DefaultClientId,
+            }));
+            return JsonDocument.Parse(await Succeeded(reply, "token")).RootElement.GetProperty("access_token").GetString();
+        }
+
+        public async Task<JsonElement> Send(string method, string path, object body = null)
+        {
+            var request = new HttpRequestMessage(new HttpMethod(method), path);
+            if (body != null)
+            {
+                request.Content = new StringContent(JsonSerializer.Serialize(body), Encoding.UTF8, "application/json");
+            }
+            return JsonDocument.Parse(await Succeeded(await _http.SendAsync(request), $"{method} {path}")).RootElement;
+        }
+
+        /// <summary>
+        /// Creates and publishes a question; returns its id. Without a description, the title
+        /// is the description's sentence.
+        /// </summary>
+        public async Task<int> Ask(string title, string description = null, params string[] tags)
+        {
+            var id = (await Send("POST", "questions", new
+            {
+                title,
+                description = description ?? $"<p>{title}.</p>",
+                tag_relations = tags.Select(tag => new { tag, is_auto = false }),
+            })).GetProperty("id").GetInt32();
+            await Send("PUT", $"questions/{id}/publish");
+            return id;
+        }
+
+        /// <summary>
+        /// Creates and publishes a solution; returns its id.
+        /// </summary>
+        public async Task<int> Solve(int questionId, string description)
+        {
+            var id = (await Send("POST", $"questions/{questionId}/solutions", new { description })).GetProperty("id").GetInt32();
+            await Send("PUT", $"solutions/{id}/publish");
+            return id;
+        }
+
+        /// <summary>
+        /// A published question with a published solution; returns their ids.
+        /// </summary>
+        public async Task<(int Question, int Solution)> AskAndAnswer(string title, string answer)
+        {
+            var question = await Ask(title, "<p>" + title + " details</p>");
+            return (question, await Solve(question, answer));
+        }
+
+        public async Task Upload(string path, string name, byte[] bytes)
+        {
+            var form = new MultipartFormDataContent { { new ByteArrayContent(bytes), "file", name } };
+            await Succeeded(await _http.PostAsync(path, form), $"POST {path}");
+        }
+
+        public async Task<int> Comment(string post, string description)
+        {
+            return (await Send("POST", $"{post}/comments", new { description })).GetProperty("id").GetInt32();
+        }
+
+        public async Task<List<JsonElement>> Notifications() =>
+            (await Send("GET", "notifications?ignore_read=false&offset=0&limit=100")).GetProperty("items").EnumerateArray().ToList();
+
+        private static async Task<string> Succeeded(HttpResponseMessage reply, string what)
+        {
+            var text = await reply.Content.ReadAsStringAsync();
+            Assert.True(reply.IsSuccessStatusCode, $"{what}: {text}");
+            return text;
         }
     }
 }

@@ -17,9 +17,9 @@ namespace Velbedex.Core.Tests
         [Fact]
         public async Task SearchFindsAQuestionAndOpensIt()
         {
-            var bruno = await StreamSetup.SignIn(_server, 2);
-            await bruno.Ask("Hydraulic pump noise at startup", "hydraulics");
-            await bruno.Ask("Conveyor belt slipping", "conveyor");
+            var bruno = await Api.As(_server, 2);
+            await bruno.Ask("Hydraulic pump noise at startup", tags: "hydraulics");
+            await bruno.Ask("Conveyor belt slipping", tags: "conveyor");
 
             var run = Run.Start(_server);
             var main = await run.SignIn(1);

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
@@ -58,15 +57,7 @@ namespace Velbedex.Core.Tests
         public async Task MistakesEndInAlerts()
         {
             var usedTwice = _server.QrText(3);
-            var code = (string)JObject.Parse(usedTwice)["oauth"]["Android"];
-            using (var http = new HttpClient())
-            {
-                var reply = await http.PostAsync(_server.Url + "/auth/oauth2/token", new FormUrlEncodedContent(new Dictionary<string, string>
-                {
-                    ["code"] = code, ["grant_type"] = "authorization_code", ["client_id"] = "velbedex-mobile-app"
-                }));
-                reply.EnsureSuccessStatusCode();
-            }
+            await Api.Token(_server, usedTwice);
             var run = Run.Start(_server);
 
             run.Enter("run ScanQrCodeCommand");

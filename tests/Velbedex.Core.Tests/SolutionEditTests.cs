@@ -19,9 +19,9 @@ namespace Velbedex.Core.Tests
         [Fact]
         public async Task SolutionIsAddedWithMentionAndFileThenEditedTwiceAndDeleted()
         {
-            var bruno = await ServerApi.SignIn(_server, 2);
+            var bruno = await Api.As(_server, 2);
             var title = "Boiler pressure " + Guid.NewGuid().ToString("N").Substring(0, 6);
-            await bruno.Ask(title, "<p>Drops every hour.</p>");
+            await bruno.Ask(title, "<p>Drops every hour.</p>", "maintenance");
             var file = Path.Combine(Path.GetTempPath(), "velbedex-tests", Guid.NewGuid().ToString("N"), "valve.txt");
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             File.WriteAllText(file, "expansion valve sheet");

@@ -1,10 +1,4 @@
-using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
-using System.Net.Http.Headers;
-using System.Text;
-using System.Text.Json;
 using System.Threading.Tasks;
 using MvvmCross.Core.ViewModels;
 using Velbedex.Core.Models.UiModels;
@@ -19,61 +13,6 @@ namespace Velbedex.Core.Tests
     public class ExpiringServer : Server
     {
         protected override string[] Options => new[] { "--SolutionValidityDays", "-1" };
-    }
-
-    /// <summary>
-    /// Setup only: another seed user's part, through the server's HTTP API with a token from the QR
-    /// code exchange.
-    /// </summary>
-    public sealed class Api
-    {
-        private readonly HttpClient _http = new HttpClient();
-
-        private Api(Server server, string token)
-        {
-            _http.BaseAddress = new Uri(server.Url + "/");
-            _http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
-        }
-
-        public static async Task<Api> As(Server server, int userId)
-        {
-            var qr = JsonDocument.Parse(server.QrText(userId)).RootElement;
-            var reply = await new HttpClient().PostAsync(server.Url + "/auth/oauth2/token", new FormUrlEncodedContent(new Dictionary<string, string>
-            {
-                ["code"] = qr.GetProperty("oauth").GetProperty("Android").GetString(),
-                ["grant_type"] = "authorization_code",
-                ["client_id"] = VelbedexServerApp.DefaultClientId
-            }));
-            reply.EnsureSuccessStatusCode();
-            return new Api(server, JsonDocument.Parse(await reply.Content.ReadAsStringAsync()).RootElement.GetProperty("access_token").GetString());
-        }
-
-        public async Task<JsonElement> Send(string method, string path, object body = null)
-        {
-            var request = new HttpRequestMessage(new HttpMethod(method), "api/v1/" + path);
-            if (body != null)
-            {
-                request.Content = new StringContent(JsonSerializer.Serialize(body), Encoding.UTF8, "application/json");
-            }
-            var reply = await _http.SendAsync(request);
-            reply.EnsureSuccessStatusCode();
-            return JsonDocument.Parse(await reply.Content.ReadAsStringAsync()).RootElement;
-        }
-
-        /// <summary>
-        /// A published question with a published solution; returns their ids.
-        /// </summary>
-        public async Task<(int Question, int Solution)> AskAndAnswer(string title, string answer)
-        {
-            var question = (await Send("POST", "questions", new { title, description = "<p>" + title + " details</p>" })).GetProperty("id").GetInt32();
-            await Send("PUT", $"questions/{question}/publish");
-            var solution = (await Send("POST", $"questions/{question}/solutions", new { description = answer })).GetProperty("id").GetInt32();
-            await Send("PUT", $"solutions/{solution}/publish");
-            return (question, solution);
-        }
-
-        public async Task<List<JsonElement>> Notifications() =>
-            (await Send("GET", "notifications?ignore_read=false&offset=0&limit=100")).GetProperty("items").EnumerateArray().ToList();
     }
 
     /// <summary>
