@@ -11,10 +11,6 @@ namespace Acr.Settings
         T Get<T>(string key, T defaultValue = default(T));
 
         void Set<T>(string key, T value);
-
-        bool Contains(string key);
-
-        void Remove(string key);
     }
 
     public static class Settings
@@ -48,23 +44,6 @@ namespace Acr.Settings
             lock (_values)
             {
                 _values[key] = JsonConvert.SerializeObject(value);
-                Save();
-            }
-        }
-
-        public bool Contains(string key)
-        {
-            lock (_values)
-            {
-                return _values.ContainsKey(key);
-            }
-        }
-
-        public void Remove(string key)
-        {
-            lock (_values)
-            {
-                _values.Remove(key);
                 Save();
             }
         }

@@ -39,14 +39,6 @@ namespace MvvmCross.Platform.IoC
             }
         }
 
-        public bool CanResolve(Type type)
-        {
-            lock (_lock)
-            {
-                return _resolvers.ContainsKey(type);
-            }
-        }
-
         public object Resolve(Type type)
         {
             Func<object> resolver;
@@ -134,11 +126,6 @@ namespace MvvmCross.Platform
         public static T Resolve<T>() where T : class
         {
             return (T)MvxSimpleIoCContainer.Instance.Resolve(typeof(T));
-        }
-
-        public static bool CanResolve<T>() where T : class
-        {
-            return MvxSimpleIoCContainer.Instance.CanResolve(typeof(T));
         }
 
         public static void RegisterSingleton<TInterface>(TInterface instance) where TInterface : class

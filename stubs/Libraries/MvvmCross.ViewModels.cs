@@ -164,14 +164,6 @@ namespace MvvmCross.Core.ViewModels
         public MvxObservableCollection(IEnumerable<T> items) : base(items)
         {
         }
-
-        public void AddRange(IEnumerable<T> items)
-        {
-            foreach (var item in items)
-            {
-                Add(item);
-            }
-        }
     }
 
     /// <summary>

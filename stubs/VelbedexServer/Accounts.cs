@@ -32,13 +32,6 @@ internal static class Accounts
     {
         // ---- stand-in helpers (not part of the product API) ----
         app.MapGet("/stand-in/qr/{userId:int}", (int userId) => QrResult(s, userId));
-        app.MapGet("/stand-in/qr", (string? email) =>
-        {
-            var user = s.Users.FirstOrDefault(u => string.Equals(u.Email, email, StringComparison.OrdinalIgnoreCase));
-            return user is null ? Store.NotFound() : QrResult(s, user.Id);
-        });
-        app.MapGet("/stand-in/avatars/{userId:int}.png", (int userId) =>
-            s.FindUser(userId) is null ? Store.NotFound() : Results.File(Avatar(userId), "image/png"));
 
         // ---- #1 token endpoint (both grants) ----
         app.MapPost("/auth/oauth2/token", async (HttpContext ctx) =>
@@ -195,39 +188,4 @@ internal static class Accounts
         ["updated"] = x.Updated,
         ["revocation_date"] = null,
     };
-
-    /// <summary>A 64×64 single-colour PNG per user, so avatars are real public images.</summary>
-    private static byte[] Avatar(int userId)
-    {
-        const int n = 64;
-        byte[] colour = { (byte)(60 + userId * 47 % 160), (byte)(90 + userId * 83 % 140), (byte)(120 + userId * 29 % 120) };
-        var raw = new byte[n * (1 + n * 3)];
-        for (var y = 0; y < n; y++)
-            for (var x = 0; x < n; x++)
-                colour.CopyTo(raw, y * (1 + n * 3) + 1 + x * 3);
-        using var packed = new MemoryStream();
-        using (var z = new ZLibStream(packed, CompressionLevel.Optimal, leaveOpen: true)) z.Write(raw);
-        using var png = new MemoryStream();
-        png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
-        Chunk(png, "IHDR", new byte[] { 0, 0, 0, n, 0, 0, 0, n, 8, 2, 0, 0, 0 });
-        Chunk(png, "IDAT", packed.ToArray());
-        Chunk(png, "IEND", Array.Empty<byte>());
-        return png.ToArray();
-    }
-
-    private static void Chunk(Stream o, string type, byte[] data)
-    {
-        var body = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
-        uint crc = 0xFFFFFFFF;
-        foreach (var b in body)
-        {
-            crc ^= b;
-            for (var k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
-        }
-        o.Write(BigEndian((uint)data.Length));
-        o.Write(body);
-        o.Write(BigEndian(~crc));
-    }
-
-    private static byte[] BigEndian(uint v) => new[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v };
 }

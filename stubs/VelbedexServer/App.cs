@@ -42,8 +42,7 @@ public static class VelbedexServerApp
             ClientId = builder.Configuration["ClientId"] is { Length: > 0 } id ? id : DefaultClientId,
             SolutionValidityDays = builder.Configuration.GetValue("SolutionValidityDays", 180),
         };
-        var usersFile = builder.Configuration["UsersFile"] ?? Path.Combine(AppContext.BaseDirectory, "users.json");
-        var store = new Store(options, Store.LoadUsers(usersFile));
+        var store = new Store(options, Store.LoadUsers(Path.Combine(AppContext.BaseDirectory, "users.json")));
         builder.Services.AddSingleton(store);
         builder.Services.ConfigureHttpJsonOptions(o =>
         {
@@ -87,7 +86,7 @@ public static class VelbedexServerApp
         {
             var text = new System.Text.StringBuilder()
                 .AppendLine($"Velbedex stand-in listening on {BaseUrl(app)} (ClientId '{options.ClientId}', passcode_enforced {options.PasscodeEnforced.ToString().ToLowerInvariant()}).")
-                .AppendLine($"QR texts (one-time codes; fresh ones from GET {BaseUrl(app)}/stand-in/qr/{{userId}} or /stand-in/qr?email=...):");
+                .AppendLine($"QR texts (one-time codes; fresh ones from GET {BaseUrl(app)}/stand-in/qr/{{userId}}):");
             foreach (var user in store.Users)
             {
                 text.AppendLine($"  {user.Id} {user.Username} <{user.Email}> password '{user.Password}':")
@@ -111,8 +110,4 @@ public static class VelbedexServerApp
     public static string CreateQrText(WebApplication app, int userId) =>
         app.Services.GetRequiredService<Store>().CreateQrText(userId)
         ?? throw new ArgumentException($"No seed user {userId}.", nameof(userId));
-
-    /// <summary>Seed users as (id, username, email, password), for tests.</summary>
-    public static IReadOnlyList<(int Id, string Username, string Email, string Password)> SeedUsers(WebApplication app) =>
-        app.Services.GetRequiredService<Store>().Users.Select(u => (u.Id, u.Username, u.Email, u.Password)).ToList();
 }
