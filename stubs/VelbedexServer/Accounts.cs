@@ -1,5 +1,4 @@
 // Part of the stand-in of the Velbedex server (stubs/VelbedexServer): sign-in, tokens, settings, users, devices.
-using System.IO.Compression;
 using System.Text;
 using System.Text.Json.Serialization;
 
