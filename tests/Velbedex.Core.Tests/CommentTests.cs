@@ -31,7 +31,9 @@ namespace Velbedex.Core.Tests
             run.Enter("set SelectedTabIndex 1");
             run.Enter("run NavigateToAddPage");
             var page = await run.Shown<AddNewCommentPageViewModel>();
-            Assert.Equal(string.Empty, page.CommentText ?? string.Empty);
+            // Submit on the untouched page does nothing: the page stays, nothing is sent.
+            run.Enter("run SubmitCommand");
+            Assert.Same(page, run.Screen);
             run.Enter("set IsUserMentioning true");
             run.Enter("set MentioningText Bru");
             await Run.Until(() => page.MentionedUsers?.Any(u => u.Username == "Bruno Costa") == true);

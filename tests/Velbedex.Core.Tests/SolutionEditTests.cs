@@ -33,7 +33,9 @@ namespace Velbedex.Core.Tests
             // Add: the text mentions a user picked from the suggestions, and a file is attached.
             run.Enter("run NavigateToAddSolutionCommand");
             var add = await run.Shown<AddNewSolutionViewModel>();
-            Assert.True(string.IsNullOrEmpty(add.SolutionText));
+            // Submit on the untouched page does nothing: the page stays, nothing is sent.
+            run.Enter("run SubmitCommand");
+            Assert.Same(add, run.Screen);
             run.Enter("set IsUserMentioning true");
             run.Enter("set MentioningText Chi");
             await Run.Until(() => add.MentionedUsers?.Any(u => u.Username == "Chiara Dahl") == true);

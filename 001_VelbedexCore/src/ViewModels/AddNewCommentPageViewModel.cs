@@ -191,7 +191,7 @@ namespace Velbedex.Core.ViewModels
 			_commentId = commentId;
 			_isEditing = isEditing;
 			// The page title always comes from the localised string, whatever title is passed in.
-			CommentText = UserMentioningConverter.ConvertToLink(text);
+			CommentText = UserMentioningConverter.ConvertToLink(text) ?? string.Empty;
 			Title = LocalisationManager.GetString("addNewComment_pageTitle");
 		}
 

@@ -405,7 +405,7 @@ namespace Velbedex.Core.ViewModels
             _solutionId = solutionId;
             // Stored text is converted into its link form for display and editing. SubmitCommand
             // converts it back with ConvertLink.
-            SolutionText = UserMentioningConverter.ConvertToLink(text);
+            SolutionText = UserMentioningConverter.ConvertToLink(text) ?? string.Empty;
             Title = LocalisationManager.GetString("addNewSolution_pageTitle");
             // attachments is JSON for a list of AttachmentApiModel. A null result returns before
             // Files is raised, leaving the list as it was.
