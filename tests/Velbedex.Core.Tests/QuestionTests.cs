@@ -83,8 +83,9 @@ namespace Velbedex.Core.Tests
 
             run.Enter("run MenuCommand");
             run.Enter($"run MenuItems {QuestionScreens.MenuItem(question, "question_menu_delete")}");
-            await Run.Until(() => run.Screen != question);
-            Assert.Equal(-1, await QuestionScreens.IndexInStream(run, title + " at the seal"));
+            // The stream it closes to no longer lists it, without a refresh.
+            var stream = await run.Shown<QuestionsViewModel>();
+            await Run.Until(() => stream.Questions.All(q => !q.Title.StartsWith(title)));
         }
 
         [Fact]

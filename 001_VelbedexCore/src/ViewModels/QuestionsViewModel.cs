@@ -5,6 +5,7 @@ using MvvmCross.Core.ViewModels;
 using Plugin.Connectivity;
 using Velbedex.Core.Contracts.Managers;
 using Velbedex.Core.Contracts.Services;
+using Velbedex.Core.Contracts.ViewModels;
 using Velbedex.Core.Managers.General;
 using Velbedex.Core.Models;
 using Velbedex.Core.Models.LocalModels;
@@ -16,7 +17,7 @@ namespace Velbedex.Core.ViewModels
     /// Built by MainViewModel through IocConstruct, so it gets no Init or Start and loads the first
     /// category on construction.
     /// </summary>
-    public class QuestionsViewModel : MvxViewModel
+    public class QuestionsViewModel : MvxViewModel, INavigateBack
     {
         private const int PageSize = 20;
 
@@ -107,6 +108,20 @@ namespace Velbedex.Core.ViewModels
         public IMvxCommand RefreshCommand { get; }
 
         public IMvxCommand QuestionClickCommand { get; }
+
+        public object BackParameter { get; set; }
+
+        /// <summary>
+        /// The question page closes with BackParameter true when its question was deleted; the
+        /// current category is then reloaded without it.
+        /// </summary>
+        public async void NavigateBack(object parameterValuesObject, bool needReloadData = false)
+        {
+            if (parameterValuesObject is bool isDeleted && isDeleted)
+            {
+                await LoadQuestions();
+            }
+        }
 
         /// <summary>
         /// Replaces the list with the first page of the selected category. A page that arrives
