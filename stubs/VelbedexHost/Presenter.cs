@@ -166,7 +166,7 @@ namespace VelbedexHost
         }
 
         /// <summary>
-        /// One line of the user's: show | set PROPERTY VALUE | set PROPERTY LIST N | run COMMAND [LIST INDEX | TEXT] |
+        /// One line of the user's: show | set PROPERTY VALUE | set PROPERTY LIST N | run COMMAND [LIST INDEX | TEXT | Property=value;…] |
         /// open TAB | back | more | offline | online.
         /// </summary>
         public void Execute(string line)
@@ -196,7 +196,8 @@ namespace VelbedexHost
                             ((ICommand)tapped.GetType().GetProperty("Command").GetValue(tapped)).Execute(null);
                             break;
                         }
-                        ((ICommand)target).Execute(words.Length > 2 ? Argument(words[2]) : null);
+                        var argument = words.Length > 2 ? Argument(words[2]) : null;
+                        ((ICommand)target).Execute(argument == null ? null : Parameter(target, argument));
                         break;
                     case "open":
                         OpenTab(words[1]);
@@ -213,7 +214,7 @@ namespace VelbedexHost
                         _phone.Output.WriteLine($"[network] {words[0]}");
                         break;
                     default:
-                        _phone.Output.WriteLine("Commands: show | set PROPERTY VALUE | set PROPERTY LIST N | run COMMAND [LIST INDEX | TEXT] | open TAB | back | more | offline | online | quit");
+                        _phone.Output.WriteLine("Commands: show | set PROPERTY VALUE | set PROPERTY LIST N | run COMMAND [LIST INDEX | TEXT | Property=value;…] | open TAB | back | more | offline | online | quit");
                         break;
                 }
             }
@@ -250,6 +251,41 @@ namespace VelbedexHost
                 return list.Cast<object>().ElementAt(index - 1);
             }
             return text;
+        }
+
+        /// <summary>
+        /// The argument as the command's parameter, built here so that one that does not fit fails
+        /// before the command runs: "Property=value;Property=value" fills an object's properties,
+        /// as a view builds it (a rating bar's tap), and other text is parsed to the type.
+        /// </summary>
+        private static object Parameter(object command, object argument)
+        {
+            var type = command.GetType().IsGenericType ? command.GetType().GetGenericArguments()[0] : typeof(object);
+            if (type.IsInstanceOfType(argument))
+            {
+                return argument;
+            }
+            if (!(argument is string text))
+            {
+                throw new InvalidCastException($"The command takes a {type.Name}, not a {argument.GetType().Name}.");
+            }
+            if (!type.IsClass)
+            {
+                return MvxViewModelLoader.Parse(text, type);
+            }
+            var parameter = Activator.CreateInstance(type);
+            foreach (var pair in text.Split(';'))
+            {
+                var nameAndValue = pair.Split(new[] { '=' }, 2);
+                var property = type.GetProperty(nameAndValue[0].Trim());
+                if (nameAndValue.Length < 2 || property == null)
+                {
+                    throw new FormatException($"{type.Name} takes Property=value;Property=value, of: "
+                        + string.Join(", ", type.GetProperties().Select(p => p.Name)));
+                }
+                property.SetValue(parameter, MvxViewModelLoader.Parse(nameAndValue[1].Trim(), property.PropertyType));
+            }
+            return parameter;
         }
 
         public void Print()
