@@ -49,7 +49,7 @@ namespace Velbedex.Core.Tests
                 await run.Shown<AddNewSolutionViewModel>();
                 run.Enter("set SolutionText Hold the reset key for ten seconds.");
                 run.Enter("run SubmitCommand");
-                await Run.Until(() => run.Screen == question);
+                await Run.Until(() => run.Screen == question && question.Solutions.Count == 1 && !question.IsDataLoading);
                 run.Enter("set SelectedTabIndex 1");
                 run.Enter("run NavigateToAddPage");
                 await run.Shown<AddNewCommentPageViewModel>();

@@ -79,7 +79,8 @@ namespace Velbedex.Core.Tests
             run.Enter("run NextButtonCommand");
             await Run.Until(() => run.Screen == question);
             run.Enter("run RefreshCommand");
-            await Run.Until(() => question.QuestionTitle == title + " at the seal");
+            // Both reloads end first: one ending after the delete would close the screen itself.
+            await Run.Until(() => question.QuestionTitle == title + " at the seal" && !question.IsRefreshing && !question.IsDataLoading);
 
             run.Enter("run MenuCommand");
             run.Enter($"run MenuItems {QuestionScreens.MenuItem(question, "question_menu_delete")}");

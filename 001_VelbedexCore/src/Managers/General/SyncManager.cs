@@ -458,9 +458,24 @@ namespace Velbedex.Core.Managers.General
         /// <summary>
         /// Brings the solution up to date on the server, using the same steps as
         /// UpdateSolutionRating, and then fetches its ratings. When offline or for an unknown
-        /// solution, the stored rating is returned without a server call.
+        /// solution, the stored rating is returned without a server call. It waits for a question
+        /// load in progress (see GetQuestionCompleteAsync): its delete-then-insert of the solution's
+        /// row would otherwise hide the row from that load.
         /// </summary>
         public async Task<RatingLocalModel> GetSolutionRatesAsync(string solutionId)
+        {
+            await QuestionCompleteGate.WaitAsync();
+            try
+            {
+                return await LoadSolutionRatesAsync(solutionId);
+            }
+            finally
+            {
+                QuestionCompleteGate.Release();
+            }
+        }
+
+        private async Task<RatingLocalModel> LoadSolutionRatesAsync(string solutionId)
         {
             var solutionLocal = await _solutionsRepository.GetSolutionAsunc(solutionId);
             if (CrossConnectivity.Current.IsConnected && solutionLocal != null)
