@@ -458,21 +458,12 @@ namespace Velbedex.Core.Managers.General
         /// <summary>
         /// Brings the solution up to date on the server, using the same steps as
         /// UpdateSolutionRating, and then fetches its ratings. When offline or for an unknown
-        /// solution, the stored rating is returned without a server call. It waits for a question
-        /// load in progress (see GetQuestionCompleteAsync): its delete-then-insert of the solution's
-        /// row would otherwise hide the row from that load.
+        /// solution, the stored rating is returned without a server call. One load at a time (see
+        /// OneLoadAtATime).
         /// </summary>
         public async Task<RatingLocalModel> GetSolutionRatesAsync(string solutionId)
         {
-            await QuestionCompleteGate.WaitAsync();
-            try
-            {
-                return await LoadSolutionRatesAsync(solutionId);
-            }
-            finally
-            {
-                QuestionCompleteGate.Release();
-            }
+            return await OneLoadAtATime(() => LoadSolutionRatesAsync(solutionId));
         }
 
         private async Task<RatingLocalModel> LoadSolutionRatesAsync(string solutionId)
@@ -730,24 +721,33 @@ namespace Velbedex.Core.Managers.General
             return questionLocal;
         }
 
-        private static readonly System.Threading.SemaphoreSlim QuestionCompleteGate = new System.Threading.SemaphoreSlim(1, 1);
+        private static readonly System.Threading.SemaphoreSlim LoadGate = new System.Threading.SemaphoreSlim(1, 1);
 
         /// <summary>
-        /// Overload keyed by local id. Returns an empty model, not null, for an unknown id. One load
-        /// at a time: the question and solution screens a notification opens together load the
-        /// same question, and interleaved delete-then-insert writes lose its stored solutions.
+        /// Runs one load at a time: the question and solution screens a notification opens together
+        /// load the same question and its solution's rating, and their interleaved
+        /// delete-then-insert writes of the stored solutions hide or lose rows.
         /// </summary>
-        public async Task<QuestionLocalModel> GetQuestionCompleteAsync(string id)
+        private static async Task<T> OneLoadAtATime<T>(Func<Task<T>> load)
         {
-            await QuestionCompleteGate.WaitAsync();
+            await LoadGate.WaitAsync();
             try
             {
-                return await LoadQuestionCompleteAsync(id);
+                return await load();
             }
             finally
             {
-                QuestionCompleteGate.Release();
+                LoadGate.Release();
             }
+        }
+
+        /// <summary>
+        /// Overload keyed by local id. Returns an empty model, not null, for an unknown id. One load
+        /// at a time (see OneLoadAtATime).
+        /// </summary>
+        public async Task<QuestionLocalModel> GetQuestionCompleteAsync(string id)
+        {
+            return await OneLoadAtATime(() => LoadQuestionCompleteAsync(id));
         }
 
         private async Task<QuestionLocalModel> LoadQuestionCompleteAsync(string id)
