@@ -24,7 +24,7 @@ namespace Velbedex.Droid.Helpers
         }
 
         /// <summary>
-        /// base.OnResume runs only when no check is needed or the check returns Allow. Any other
+        /// base.OnResume runs only when no check is needed or the check returns Checked. Any other
         /// status shows the security view model and skips the base call. SecurityView is excluded
         /// so that its own resume does not start another check and show it again.
         /// </summary>
@@ -33,7 +33,7 @@ namespace Velbedex.Droid.Helpers
             if(_settings.IsSecurityCheckNeeded && !(activity is SecurityView))
             {
                 var securityStatus = _securityService.CheckPasswordSet();
-                if (securityStatus == SecurityStatus.Allow)
+                if (securityStatus == SecurityStatus.Checked)
                 {
                     base.OnResume(activity);
                 }

@@ -34,7 +34,7 @@ namespace Velbedex.Droid.Helpers {
             // Password policies can only be applied by an active device admin, so without one the
             // caller is told to request admin rights first.
             if (!CheckIsAdmin()) {
-                return SecurityStatus.Admin;
+                return SecurityStatus.NonAdmin;
             }
 
             // The policy must be set before IsActivePasswordSufficient is read, because
@@ -43,15 +43,15 @@ namespace Velbedex.Droid.Helpers {
             _devicePolicyManager.SetPasswordMinimumNumeric(_deviceAdmin, 6);
 
             // The lock is checked before encryption, so a device lacking both reports
-            // LocalProblem.
+            // NonPassword.
             if (_devicePolicyManager.IsActivePasswordSufficient) {
                 if (_devicePolicyManager.StorageEncryptionStatus != EncryptionStatus.Active) {
-                    return SecurityStatus.Encryption;
+                    return SecurityStatus.NonEncryption;
                 } else {
-                    return SecurityStatus.Ok;
+                    return SecurityStatus.Checked;
                 }
             } else {
-                return SecurityStatus.LocalProblem;
+                return SecurityStatus.NonPassword;
             }
 
         }

@@ -42,7 +42,7 @@ namespace Velbedex.Droid.Views
 
         /// <summary>
         /// Launches at most one system screen per call; OnActivityResult calls this again on
-        /// success, so the requirements are met one at a time until AllRequirementsMet navigates
+        /// success, so the requirements are met one at a time until Checked navigates
         /// on.
         /// </summary>
         private void StartSecurityChecking()
@@ -50,16 +50,16 @@ namespace Velbedex.Droid.Views
             var securityStatus = securityService.CheckPasswordSet();
             switch (securityStatus)
             {
-                case SecurityStatus.AdminRightsNotSet:
+                case SecurityStatus.NonAdmin:
                     StartAddAdminIntent();
                     break;
-                case SecurityStatus.PasswordNotSet:
+                case SecurityStatus.NonPassword:
                     StartSetNewPasswordIntent();
                     break;
-                case SecurityStatus.IsNotEncrypted:
+                case SecurityStatus.NonEncryption:
                     StartEncryptionIntent();
                     break;
-                case SecurityStatus.AllRequirementsMet:
+                case SecurityStatus.Checked:
                     _viewModel.NavigateToMainView?.Execute();
                     break;
             }
@@ -72,13 +72,13 @@ namespace Velbedex.Droid.Views
             addAdminIntent.PutExtra(DevicePolicyManager.ExtraAddExplanation, "Device administrator");
             // The SecurityStatus value doubles as the request code, which is how OnActivityResult
             // knows which step returned.
-            this.StartActivityForResult(addAdminIntent, (int)SecurityStatus.AdminRightsNotSet);
+            this.StartActivityForResult(addAdminIntent, (int)SecurityStatus.NonAdmin);
         }
 
         private void StartSetNewPasswordIntent()
         {
             var setNewPasswordIntent = new Intent(DevicePolicyManager.ActionSetNewPassword);
-            this.StartActivityForResult(setNewPasswordIntent, (int)SecurityStatus.PasswordNotSet);
+            this.StartActivityForResult(setNewPasswordIntent, (int)SecurityStatus.NonPassword);
         }
 
         private void StartEncryptionIntent()
@@ -87,7 +87,7 @@ namespace Velbedex.Droid.Views
             // ensures.
             this.devicePolicyManager.SetStorageEncryption(deviceAdmin, true);
             var startEncryptionIntent = new Intent(DevicePolicyManager.ActionStartEncryption);
-            this.StartActivityForResult(startEncryptionIntent, (int)SecurityStatus.IsNotEncrypted);
+            this.StartActivityForResult(startEncryptionIntent, (int)SecurityStatus.NonEncryption);
         }
 
         protected override void OnActivityResult(int requestCode, [Android.Runtime.GeneratedEnum] Result resultCode, Intent data)
@@ -100,7 +100,7 @@ namespace Velbedex.Droid.Views
             }
             switch (requestCode)
             {
-                case (int)SecurityStatus.AdminRightsNotSet:
+                case (int)SecurityStatus.NonAdmin:
                     {
                         // Refusing a step leaves no way forward: the alert's only action closes
                         // the app.
@@ -119,7 +119,7 @@ namespace Velbedex.Droid.Views
                         }
                     }
                     break;
-                case (int)SecurityStatus.PasswordNotSet:
+                case (int)SecurityStatus.NonPassword:
                     {
                         // The password screen may report FirstUser as well as Ok, and both count
                         // as success here.
@@ -138,7 +138,7 @@ namespace Velbedex.Droid.Views
                         }
                     }
                     break;
-                case (int)SecurityStatus.IsNotEncrypted:
+                case (int)SecurityStatus.NonEncryption:
                     {
                         if (resultCode == Result.Ok)
                         {
