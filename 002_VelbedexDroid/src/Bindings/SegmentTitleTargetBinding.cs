@@ -12,6 +12,7 @@ namespace Velbedex.Droid.Bindings {
     /// </summary>
     class SegmentTitleTargetBinding : MvxConvertingTargetBinding {
         TabLayout segmentTitle;
+        ITabedPage _viewModel;
 
         public override Type TargetType {
             get {
@@ -28,9 +29,13 @@ namespace Velbedex.Droid.Bindings {
 
             var vm = value as ITabedPage;
 
-            // Removing before adding keeps a single subscription when the same view model is bound
-            // again.
-            vm.PropertyChanged -= Vm_PropertyChanged;
+            // The previously bound view model is unsubscribed, so only the current one drives the
+            // tabs. A null value leaves the titles unchanged.
+            if (_viewModel != null)
+                _viewModel.PropertyChanged -= Vm_PropertyChanged;
+            _viewModel = vm;
+            if (vm == null)
+                return;
             vm.PropertyChanged += Vm_PropertyChanged;
 
             // Tabs 0 and 1 must exist. The third title is applied only when the layout has a third
@@ -70,6 +75,13 @@ namespace Velbedex.Droid.Bindings {
                     segmentTitle.GetTabAt(2).SetText(vm.ThirdTitle);
                 }
             }
+        }
+
+        protected override void Dispose(bool isDisposing) {
+            if (isDisposing && _viewModel != null) {
+                _viewModel.PropertyChanged -= Vm_PropertyChanged;
+            }
+            base.Dispose(isDisposing);
         }
     }
 }

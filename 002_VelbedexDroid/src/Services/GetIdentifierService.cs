@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using Com.OneSignal;
 using Com.OneSignal.Abstractions;
 using Java.Lang;
@@ -11,7 +12,8 @@ namespace Velbedex.Droid.Services
 {
     public class GetIdentifierService : IGetIdentifierService
     {
-        private string _identifier;
+        private volatile string _identifier;
+        private readonly ManualResetEventSlim _idsAvailable = new ManualResetEventSlim();
 
         /// <summary>
         /// ModelIdentifier is the manufacturer and model joined by one space. DeviceName comes from
@@ -39,18 +41,20 @@ namespace Velbedex.Droid.Services
         }
 
         /// <summary>
-        /// Returns whatever the latest IdsAvailable callback stored. If the callback has not run by
-        /// the time this returns, the result is null or an earlier value.
+        /// Returns what the latest IdsAvailable callback stored, waiting up to ten seconds for the
+        /// first callback; if none has come by then, the result is null.
         /// </summary>
         public string GetIdentifier()
         {
             OneSignal.Current.IdsAvailable(IdsAvailable);
+            _idsAvailable.Wait(TimeSpan.FromSeconds(10));
             return _identifier;
         }
 
         private void IdsAvailable(string userId, string pushToken)
         {
             _identifier = userId;
+            _idsAvailable.Set();
         }
     }
 }

@@ -371,9 +371,10 @@ namespace Velbedex.Droid.Views
                 _badge.SetText(s);
             };
 
-            // The first panel is added only on a fresh start. It is not put on the back stack, so
-            // pressing back from it closes the activity.
-            if (bundle == null)
+            // The first panel is added whenever content_frame holds none, as on a fresh start or
+            // after recreation. It is not put on the back stack, so pressing back from it closes
+            // the activity.
+            if (SupportFragmentManager.FindFragmentById(Resource.Id.content_frame) == null)
             {
                 if (Velbedex.Core.App.NeedOpenNotification)
                 {
@@ -451,7 +452,7 @@ namespace Velbedex.Droid.Views
 
         /// <summary>
         /// base.OnSaveInstanceState is never called, so fragment state is not saved. On recreation
-        /// the bundle may still be non-null, and in that case no initial panel is added.
+        /// content_frame is therefore empty, and OnCreate adds the initial panel again.
         /// </summary>
         protected override void OnSaveInstanceState(Bundle outState)
         {

@@ -16,7 +16,9 @@ namespace Velbedex.Droid.Views.Controls
 {
     public class AdapterWithSwipeToEdit : MvxAdapterWithChangedEvent, View.IOnClickListener
     {
-        IList<EditableWrapper> _editableViews = new List<EditableWrapper>();
+        // One wrapper per position: a row built again replaces its old wrapper rather than
+        // adding another.
+        IDictionary<int, EditableWrapper> _editableViews = new Dictionary<int, EditableWrapper>();
 
         public delegate void ItemClickDelegate(object item);
         public ItemClickDelegate OnItemClick { get; set; }
@@ -52,7 +54,7 @@ namespace Velbedex.Droid.Views.Controls
                     CloseEditableExcept(view);
                 };
 
-                _editableViews.Add(view as EditableWrapper);
+                _editableViews[position] = view as EditableWrapper;
             }
             else if (starBar != null)
             {
@@ -69,7 +71,7 @@ namespace Velbedex.Droid.Views.Controls
 
         void CloseEditableExcept(object item)
         {
-            foreach (var editableWrapper in _editableViews)
+            foreach (var editableWrapper in _editableViews.Values)
             {
                 if (editableWrapper != item)
                 {

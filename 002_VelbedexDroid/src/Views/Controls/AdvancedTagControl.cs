@@ -165,7 +165,7 @@ namespace Velbedex.Droid.Views.Controls
 
         private void CreateNewRowAndAddView(View view, int width = 0)
         {
-            if (MaxRowsCount != -1 && Rows.Count < MaxRowsCount)
+            if (MaxRowsCount == -1 || Rows.Count < MaxRowsCount)
             {
                 var row = CreateNewRow();
                 row.AddView(view, new LinearLayout.LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent));

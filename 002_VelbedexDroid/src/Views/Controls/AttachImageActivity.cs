@@ -71,7 +71,7 @@ namespace Velbedex.Droid.Views.Controls
             }
             else if (uploadSourceTask == LocalisationManager.GetString("filePicker_photos"))
             {
-                var intent = new Intent(Intent.ActionPick, MediaStore.Images.Media.InternalContentUri);
+                var intent = new Intent(Intent.ActionPick, MediaStore.Images.Media.ExternalContentUri);
                 StartActivityForResult(intent, PhotosIntentRequestCode);
             }
             else if (uploadSourceTask == LocalisationManager.GetString("filePicker_browse"))
@@ -80,6 +80,11 @@ namespace Velbedex.Droid.Views.Controls
                 intent.SetType("*/*");
                 intent.SetAction(Intent.ActionGetContent);
                 StartActivityForResult(Intent.CreateChooser(intent, LocalisationManager.GetString("filePicker_title")), BrowseFilesRequestCode);
+            }
+            else
+            {
+                SetResult(Result.Canceled);
+                Finish();
             }
         }
 
@@ -171,7 +176,7 @@ namespace Velbedex.Droid.Views.Controls
             }
             else if (which == 1)
             {
-                var intent = new Intent(Intent.ActionPick, MediaStore.Images.Media.InternalContentUri);
+                var intent = new Intent(Intent.ActionPick, MediaStore.Images.Media.ExternalContentUri);
                 StartActivityForResult(intent, PhotosIntentRequestCode);
             }
         }

@@ -69,12 +69,12 @@ namespace Velbedex.Droid.Views.Controls
         }
 
         /// <summary>
-        /// Escapes backslashes first, then single quotes, so the value fits inside a single-quoted
-        /// JS literal; for example, a'b becomes a\'b. Null stays null.
+        /// Escapes backslashes first, then single quotes and line breaks, so the value fits inside a
+        /// single-quoted JS literal; for example, a'b becomes a\'b. Null stays null.
         /// </summary>
         private static string EscapeForJs(string value)
         {
-            return value?.Replace("\\", "\\\\").Replace("'", "\\'");
+            return value?.Replace("\\", "\\\\").Replace("'", "\\'").Replace("\r", "\\r").Replace("\n", "\\n");
         }
 
         public void ApplyMention(string username, int userId)
@@ -155,9 +155,9 @@ namespace Velbedex.Droid.Views.Controls
         public override bool OnInterceptTouchEvent(MotionEvent ev)
         {
             if (ev.Action == MotionEventActions.Move)
-                return _isScrollEnabled && base.OnTouchEvent(ev);
+                return _isScrollEnabled && base.OnInterceptTouchEvent(ev);
             else
-                return base.OnTouchEvent(ev);
+                return base.OnInterceptTouchEvent(ev);
         }
 
         public string GetEditorContent()
@@ -169,12 +169,14 @@ namespace Velbedex.Droid.Views.Controls
         public event EventHandler ContentReady;
 
         /// <summary>
-        /// The callback discards the returned HTML, so _content is never assigned here and
-        /// ContentReady is not raised.
+        /// The callback stores the returned HTML, which arrives JSON-encoded, in _content and then
+        /// raises ContentReady.
         /// </summary>
         public  void PrepareEditorContent()
         {
             var callback = new ValueCallback() {Callback = obj => {
+                _content = new Org.Json.JSONArray($"[{obj}]").GetString(0);
+                ContentReady?.Invoke(this, EventArgs.Empty);
             }};
 
             this.EvaluateJavascript(@"$('#editor').froalaEditor('html.get')", callback);
