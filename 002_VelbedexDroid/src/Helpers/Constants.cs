@@ -34,10 +34,11 @@ namespace Velbedex.Droid.Helpers
         /// </summary>
         static Constants()
         {
-            // Alpha becomes a 0–1 fraction with at most two decimals and no leading zero. A=255
-            // gives 1.0, written "1". A=128 gives 0.50196, written ".5", which CSS accepts.
-            var bgColorString = $"rgba({MainView.AccentColor.R},{MainView.AccentColor.G},{MainView.AccentColor.B},{MainView.AccentColor.A / 255.0:#.##})";
-            var bgColorDarkString = $"rgba({MainView.DarkAccentColor.R},{MainView.DarkAccentColor.G},{MainView.DarkAccentColor.B},{MainView.DarkAccentColor.A / 255.0:#.##})";
+            // Alpha becomes a 0–1 fraction with at most two decimals, no leading zero and a point
+            // whatever the locale. A=255 gives 1.0, written "1". A=128 gives 0.50196, written
+            // ".5", which CSS accepts.
+            var bgColorString = System.FormattableString.Invariant($"rgba({MainView.AccentColor.R},{MainView.AccentColor.G},{MainView.AccentColor.B},{MainView.AccentColor.A / 255.0:#.##})");
+            var bgColorDarkString = System.FormattableString.Invariant($"rgba({MainView.DarkAccentColor.R},{MainView.DarkAccentColor.G},{MainView.DarkAccentColor.B},{MainView.DarkAccentColor.A / 255.0:#.##})");
 
             // In this interpolated string, doubled braces produce literal CSS braces and single
             // braces insert the colours. Links use the accent colour, while active and hovered

@@ -53,7 +53,7 @@ namespace Velbedex.Droid.Helpers {
             int totalHeight = listView.PaddingTop + listView.PaddingBottom;
             for (int i = 0; i < listView.Count; i++) {
                 var listItem = listView.Adapter.GetView(i, null, listView);
-                if(listItem.GetType() == typeof(ViewGroup)) {
+                if(listItem is ViewGroup) {
                     listItem.LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
                 }
                 // Measure(0, 0) passes UNSPECIFIED for both dimensions, so each item reports its

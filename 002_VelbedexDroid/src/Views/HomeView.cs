@@ -64,6 +64,7 @@ namespace Velbedex.Droid.Views
             home_subtitle.SetTextColor(secondaryGray);
             home_picture_form.SetColorFilter(secondaryGray);
             home_picture_upload.SetColorFilter(secondaryGray);
+            home_upload.SetTextColor(secondaryGray);
             // The join icon and label get the highlight colour while the others stay grey, marking
             // this tab as selected.
             home_picture_join.SetColorFilter(colorImportant);

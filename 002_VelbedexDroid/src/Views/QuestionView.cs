@@ -109,9 +109,9 @@ namespace Velbedex.Droid.Views
                     View childAt = (View)(_solutionlistView.GetChildAt(0) as MvxListItemView) ?? _solutionlistView.GetChildAt(0) as LinearLayout;
                     var webView = childAt.FindViewById<BindableWebView>(Resource.Id.webview);
                     // MaxHeight -1 means already expanded. The body is expanded in place only when
-                    // its content is at least 60dp tall; at density 2.0 that is 120 pixels.
-                    // Shorter bodies navigate at once.
-                    if (webView.MaxHeight != -1 && webView.ContentHeight >= (60 * Resources.DisplayMetrics.Density))
+                    // its content is at least 60dp tall; ContentHeight is in CSS pixels, which
+                    // match dp. Shorter bodies navigate at once.
+                    if (webView.MaxHeight != -1 && webView.ContentHeight >= 60)
                     {
                         webView.MaxHeight = -1;
                         return;
@@ -167,8 +167,12 @@ namespace Velbedex.Droid.Views
             _questionWebView.SetOnTouchListener(this);
             view.LayoutChange += View_LayoutChange;
             
+            // Removed before adding so a view created again over the same view model keeps one
+            // subscription each.
+            _viewModel.PropertyChanged -= ViewModel_PropertyChanged;
             _viewModel.PropertyChanged += ViewModel_PropertyChanged;
 
+            _viewModel.FileDownloaded -= _viewModel_FileDownloaded;
             _viewModel.FileDownloaded += _viewModel_FileDownloaded;
 
             _addCommentView = view.FindViewById<AddCommentView>(Resource.Id.addCommentView);
@@ -334,6 +338,7 @@ namespace Velbedex.Droid.Views
         {
             base.OnResume();
             _actionBar.Show();
+            _questionWebView.OnResume();
         }
 
         public override void OnDestroyView()
@@ -427,10 +432,10 @@ namespace Velbedex.Droid.Views
                 // can be swapped while the attachment, action bar and tab bindings stay in place.
                 BindingContext.ClearBindings(_clearKey);
 
-                set.Bind(_adapter).For(context => context.StarTappedCommand).To(viewModel => viewModel.RateSolutionCommand);
+                set.Bind(_adapter).For(context => context.StarTappedCommand).To(viewModel => viewModel.RateSolutionCommand).WithClearBindingKey(_clearKey);
                 set.Bind(_adapter).For(context => context.ItemsSource).To(viewModel => viewModel.Solutions).WithClearBindingKey(_clearKey);
 
-                set.Bind(_solutionlistView).For(context => context.ItemClick).To(viewModel => viewModel.NavigateToSolutionCommand);
+                set.Bind(_solutionlistView).For(context => context.ItemClick).To(viewModel => viewModel.NavigateToSolutionCommand).WithClearBindingKey(_clearKey);
 
                 set.Apply();
 
@@ -518,7 +523,7 @@ namespace Velbedex.Droid.Views
         {
             base.OnPause();
             // Pausing the question web view stops its page work while the fragment is in the
-            // background.
+            // background; OnResume resumes it.
             _questionWebView.OnPause();
         }
 

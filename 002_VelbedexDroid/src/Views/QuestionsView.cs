@@ -70,9 +70,9 @@ namespace Velbedex.Droid.Views
 			var scrollX = e.ScrollX;
 
 			// Right edge of the last tab strip child; compared with the scroll position plus the
-			// tab strip's right edge to tell whether the last tab is fully shown.
+			// tab strip's width to tell whether the last tab is fully shown.
 			var lastTabOffest	= ((ViewGroup)_tabs).GetChildAt(((ViewGroup)_tabs).ChildCount - 1).Right;
-			var scrollWith 		= _tabs.Right;
+			var scrollWith 		= _tabs.Width;
 
 			// if first tab is full right on the screen -  hide 
 			if (scrollX < 5)

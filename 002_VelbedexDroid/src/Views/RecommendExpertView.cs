@@ -60,11 +60,14 @@ namespace Velbedex.Droid.Views
 
 		private void RecommendNameEditText_TextChanged(object sender, Android.Text.TextChangedEventArgs e)
 		{ 
-			// Whitespace-only or empty text leaves the autocomplete state as it was; any other
-			// text opens it.
+			// Whitespace-only or empty text closes the autocomplete; any other text opens it.
 			if (!string.IsNullOrWhiteSpace(_recommendNameEditText.Text))
 			{
 				ViewModel.IsAutocompleteOpen = _recommendNameEditText.Text.Length > 0;
+			}
+			else
+			{
+				ViewModel.IsAutocompleteOpen = false;
 			}
 		}
 	}

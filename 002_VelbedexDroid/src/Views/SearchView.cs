@@ -646,10 +646,12 @@ namespace Velbedex.Droid.Views
 
         /// <summary>
         /// Back arrow clears the query before collapsing, so StartAnimation(false) sees no text and
-        /// leaves search mode.
+        /// leaves search mode. Only the up event of a tap acts, so one tap collapses once.
         /// </summary>
         void BackButton_Touch(object sender, View.TouchEventArgs e)
         {
+            if (e.Event.Action != MotionEventActions.Up)
+                return;
             imm.HideSoftInputFromWindow(SearchTextBox.WindowToken, 0);
             _viewModel.SearchText = string.Empty;
             StartAnimation(false);

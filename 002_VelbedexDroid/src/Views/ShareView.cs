@@ -43,11 +43,14 @@ namespace Velbedex.Droid.Views
 
         void ShareNameEditText_TextChanged(object sender, Android.Text.TextChangedEventArgs e)
         {
-            // Whitespace-only or empty text returns early and leaves the autocomplete state as it
-            // was, so clearing the field does not close it from here.
+            // Any text opens the autocomplete; whitespace-only or empty text closes it.
             if (!string.IsNullOrWhiteSpace(_shareNameEditText.Text))
             {
                 ViewModel.IsAutocompleteOpen = _shareNameEditText.Text.Length > 0;
+            }
+            else
+            {
+                ViewModel.IsAutocompleteOpen = false;
             }
         }
 

@@ -140,6 +140,7 @@ namespace Velbedex.Droid.Views
             if (e.Tab.Position == 0)
             {
                 _addCommentView.Visibility = ViewStates.Gone;
+                _stickedAddCommentView.Visibility = ViewStates.Gone;
                 _adapter.ItemTemplateId = Resource.Layout.item_solution_ratingstarsholder;
                 _adapter.CanEditRowDelegate = (object element) => false;
 
@@ -147,12 +148,12 @@ namespace Velbedex.Droid.Views
                 // stays bound to both collections.
                 this.BindingContext.ClearBindings(_clearKey);
 
-                // StarTappedCommand is bound without _clearKey, so ClearBindings never removes
-                // this binding.
+                // StarTappedCommand is bound with _clearKey too, so switching tabs removes it
+                // instead of adding another.
                 bindingSet
                     .Bind(_adapter)
                     .For(a => a.StarTappedCommand)
-                    .To(vm => vm.StarsTappedCommand);
+                    .To(vm => vm.StarsTappedCommand).WithClearBindingKey(_clearKey);
 
                 bindingSet
                     .Bind(_adapter)
@@ -212,6 +213,7 @@ namespace Velbedex.Droid.Views
                 else
                 {
                     button.Text = LocalisationManager.GetString("solution_requestVerification_textButton");
+                    button.SetCompoundDrawablesWithIntrinsicBounds(null, null, null, null);
                 }
             }
         }
@@ -279,6 +281,10 @@ namespace Velbedex.Droid.Views
                 {
                    // The sticky comment box appears only while the comments tab is selected.
                    _stickedAddCommentView.Visibility = ViewStates.Visible;
+                }
+                else
+                {
+                   _stickedAddCommentView.Visibility = ViewStates.Gone;
                 }
             }
             else

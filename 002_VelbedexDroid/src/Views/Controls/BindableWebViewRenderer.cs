@@ -76,6 +76,7 @@ namespace Velbedex.Droid.Views.Controls
             {
                 TypedArray a = Context.ObtainStyledAttributes(attrs, Resource.Styleable.BindableWebView, 0, 0);
                 _maxHeight = (int)a.GetDimension(Resource.Styleable.BindableWebView_MaxHeight, -1);
+                a.Recycle();
             }
 
             var settingsManager = Mvx.Resolve<ISettingsManager>();
@@ -100,7 +101,7 @@ namespace Velbedex.Droid.Views.Controls
 
         internal void SetContentBackgroundColor(Android.Graphics.Color value)
         {
-             _hexBackground = string.Format("rgba({0},{1},{2},{3:#.##})", value.R, value.G, value.B, value.A / 255.0);
+             _hexBackground = string.Format(System.Globalization.CultureInfo.InvariantCulture, "rgba({0},{1},{2},{3:0.##})", value.R, value.G, value.B, value.A / 255.0);
             if (!string.IsNullOrEmpty(_hexBackground))
             {
                 EvaluateJavascript(string.Format("document.body.style.background = '{0}'", _hexBackground), null);
@@ -239,7 +240,14 @@ namespace Velbedex.Droid.Views.Controls
             // calling system browser to open hyperlinks outside of the app
             Android.Net.Uri uri = Android.Net.Uri.Parse(url);
             Android.Content.Intent intent = new Android.Content.Intent(Android.Content.Intent.ActionView, uri);
-            view.Context.StartActivity(intent);
+            try
+            {
+                view.Context.StartActivity(intent);
+            }
+            catch (Android.Content.ActivityNotFoundException)
+            {
+                // No installed app handles this link, so the tap does nothing.
+            }
 
             return true;
         }

@@ -76,14 +76,19 @@ namespace Velbedex.Droid.Views.Controls
             Init();
         }
 
+        /// <summary>
+        /// The native view already holds the inflated layout here, so its inner views are only
+        /// looked up again.
+        /// </summary>
         protected CustomMaterialEdit(System.IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
         {
-            Init();
+            _editText = FindViewById<AppCompatEditText> (Resource.Id.edit_text);
+            _textInputLayout = FindViewById<TextInputLayout> (Resource.Id.text_input);
         }
 
         /// <summary>
-        /// Every constructor runs this, so both inner views exist before any property is used.
-        /// Throws if the layout lacks the edit_text or text_input ids.
+        /// Every constructor but the handle one runs this, so both inner views exist before any
+        /// property is used. Throws if the layout lacks the edit_text or text_input ids.
         /// </summary>
         private void Init()
         {

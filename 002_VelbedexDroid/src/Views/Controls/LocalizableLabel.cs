@@ -46,6 +46,7 @@ namespace Velbedex.Droid.Views.Controls
             var array = context.ObtainStyledAttributes(attrs, Resource.Styleable.LocalizableLabel, 0, 0);
 
             LocalizationKey = array.GetString(0);
+            array.Recycle();
 
         }
         public string LocalizationKey
