@@ -44,7 +44,15 @@ namespace Velbedex.Core.Tests
 
             run.Enter("run EditCommand 0");
             page = await run.Shown<AddNewCommentPageViewModel>();
-            Assert.Equal("<p>Thanks <a href='/user/2'>Bruno Costa</a></p>", page.CommentText);
+            Assert.Equal("<p>Thanks <a href=\"/user/2\">Bruno Costa</a></p>", page.CommentText);
+            // Edited around the link the page shows, the mention is sent back as a mention.
+            run.Enter("set CommentText " + page.CommentText.Replace("Thanks", "Thanks again"));
+            run.Enter("run SubmitCommand");
+            await Run.Until(() => run.Screen == question && question.Comments.Single().Description.StartsWith("<p>Thanks again"));
+            Assert.Equal("<p>Thanks again [~Bruno Costa|id:2]</p>", question.Comments.Single().Description);
+
+            run.Enter("run EditCommand 0");
+            page = await run.Shown<AddNewCommentPageViewModel>();
             run.Enter("set CommentText <p>Thanks, it helped.</p>");
             run.Enter("run SubmitCommand");
             await Run.Until(() => run.Screen == question && question.Comments.Single().Description == "<p>Thanks, it helped.</p>");

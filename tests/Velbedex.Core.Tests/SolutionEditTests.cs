@@ -53,7 +53,7 @@ namespace Velbedex.Core.Tests
             // Edit from the question's list: the page opens with the text, mention and file.
             run.Enter("run EditCommand 0");
             var edit = await run.Shown<AddNewSolutionViewModel>();
-            Assert.Equal("<p>Ask <a href='/user/3'>Chiara Dahl</a> about the valve.</p>", edit.SolutionText);
+            Assert.Equal("<p>Ask <a href=\"/user/3\">Chiara Dahl</a> about the valve.</p>", edit.SolutionText);
             Assert.Equal("valve.txt", edit.Files.Single().FullName);
             run.Enter("set SolutionText <p>Replace the valve.</p>");
             run.Enter("run SubmitCommand");

@@ -41,7 +41,7 @@ namespace Velbedex.Core.Converters
                 return value;
             }
             // Turns a mention into an anchor to "/user/{id}" with the name as its text.
-            return rgx.Replace(value, "<a href='/user/$2'>$1</a>");
+            return rgx.Replace(value, "<a href=\"/user/$2\">$1</a>");
         }
     }
 }
