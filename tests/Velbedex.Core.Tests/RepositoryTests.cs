@@ -62,6 +62,27 @@ namespace Velbedex.Core.Tests
         }
 
         /// <summary>
+        /// Lookups that find no row give null: a question or a comment asked for with another sync
+        /// status, and the local id of a comment whose server id is not stored yet.
+        /// </summary>
+        [Fact]
+        public async Task LookupsWithoutARowGiveNull()
+        {
+            Run.Start(_server);
+            var questions = Mvx.Resolve<IQuestionsRepository>();
+            var comments = Mvx.Resolve<ICommentsRepository>();
+            await questions.CreateOrUpdateQuestionAsunc(new QuestionLocalModel { LocalId = "q", RemoteId = 5 }, SyncStatusEnum.Synchronized);
+            await comments.CreateOrUpdateCommentAsunc(new CommentLocalModel { LocalId = "c", RemoteId = 6, PostId = "q" }, SyncStatusEnum.Synchronized);
+
+            Assert.Equal(5, (await questions.GetQuestionAsunc("q", SyncStatusEnum.Synchronized)).RemoteId);
+            Assert.Null(await questions.GetQuestionAsunc("q", SyncStatusEnum.Updated));
+            Assert.Equal(6, (await comments.GetCommentAsunc("c", SyncStatusEnum.Synchronized)).RemoteId);
+            Assert.Null(await comments.GetCommentAsunc("c", SyncStatusEnum.Deleted));
+            Assert.Equal("c", await comments.GetLocalIdAsunc(6));
+            Assert.Null(await comments.GetLocalIdAsunc(7));
+        }
+
+        /// <summary>
         /// The delete paths: a solution takes its comments with it and lowers its question's count;
         /// a question takes its row, solutions and all their comments; a question made and deleted
         /// offline leaves nothing for the sync to send.

@@ -261,6 +261,11 @@ namespace Velbedex.Core.Repositories
 		public async Task<CommentLocalModel> GetCommentAsunc(string commentId)
 		{
 			var entity = await Connection.Table<CommentsStorageModel>().FirstOrDefaultAsync(q => q.LocalId == commentId);
+			// No stored row gives null instead of a comment.
+			if (entity == null)
+			{
+				return null;
+			}
 
 			var comment = JsonConvert.DeserializeObject<CommentLocalModel>(entity.JsonContent);
 			comment.LocalId = entity.LocalId;
@@ -272,6 +277,11 @@ namespace Velbedex.Core.Repositories
 		public async Task<CommentLocalModel> GetCommentAsunc(string commentId, SyncStatusEnum syncStatus)
 		{
 			var entity = await Connection.Table<CommentsStorageModel>().FirstOrDefaultAsync(q => q.LocalId == commentId && q.SyncStatus == syncStatus);
+			// No stored row gives null instead of a comment.
+			if (entity == null)
+			{
+				return null;
+			}
 
 			var comment = JsonConvert.DeserializeObject<CommentLocalModel>(entity.JsonContent);
 			comment.LocalId = entity.LocalId;
@@ -285,7 +295,7 @@ namespace Velbedex.Core.Repositories
 			var entity = await Connection.Table<CommentsStorageModel>()
 				.FirstOrDefaultAsync(q => q.LocalId == commentId);
 
-			return entity.RemoteId;
+			return entity?.RemoteId ?? 0;
 		}
 
 		public async Task<string> GetLocalIdAsunc(int commentId)
@@ -293,7 +303,7 @@ namespace Velbedex.Core.Repositories
 			var entity = await Connection.Table<CommentsStorageModel>()
 				.FirstOrDefaultAsync(q => q.RemoteId == commentId);
 
-			return entity.LocalId;
+			return entity?.LocalId;
 		}
 
 		public async Task<SyncStatusEnum> GetSyncStatusAsunc(string commentId)
@@ -301,7 +311,7 @@ namespace Velbedex.Core.Repositories
 			var entity = await Connection.Table<CommentsStorageModel>()
 				.FirstOrDefaultAsync(q => q.LocalId == commentId);
 
-			return entity.SyncStatus;
+			return entity?.SyncStatus ?? SyncStatusEnum.New;
 		}
 	}
 }

@@ -31,7 +31,8 @@ namespace Velbedex.Core.Repositories
         public async Task<int> GetRemoteIdAsunc(string questionId)
         {
             var storageQuestion = await this.Connection.Table<QuestionsStorageModel>().Where(q => q.LocalId == questionId).FirstOrDefaultAsync();
-            return storageQuestion.RemoteId;
+            // Returns 0, the remote id of a question not yet sent, when no row has this LocalId.
+            return storageQuestion?.RemoteId ?? 0;
         }
 
         public async Task<string> GetQuestionLocalId(int remoteId)
@@ -44,7 +45,8 @@ namespace Velbedex.Core.Repositories
         public async Task<SyncStatusEnum> GetSyncStatusAsunc(string questionId)
         {
             var storageQuestion = await this.Connection.Table<QuestionsStorageModel>().Where(q => q.LocalId == questionId).FirstOrDefaultAsync();
-            return storageQuestion.SyncStatus;
+            // Returns New, as for a question never sent, when no row has this LocalId.
+            return storageQuestion?.SyncStatus ?? SyncStatusEnum.New;
         }
 
         public async Task<QuestionLocalModel> GetQuestionAsunc(string questionId)
@@ -68,6 +70,11 @@ namespace Velbedex.Core.Repositories
         public async Task<QuestionLocalModel> GetQuestionAsunc(string questionId, SyncStatusEnum syncStatus)
         {
             var storageQuestion = await this.Connection.Table<QuestionsStorageModel>().Where(q => q.LocalId == questionId && q.SyncStatus == syncStatus).FirstOrDefaultAsync();
+            // An unknown LocalId, or a row with another status, gives null instead of a model.
+            if (storageQuestion == null)
+            {
+                return null;
+            }
 
             var result = JsonConvert.DeserializeObject<QuestionLocalModel>(storageQuestion.JsonContent);
 
