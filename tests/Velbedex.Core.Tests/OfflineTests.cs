@@ -1,6 +1,14 @@
+using System;
 using System.Linq;
 using System.Threading.Tasks;
+using MvvmCross.Platform;
 using Plugin.Connectivity;
+using Velbedex.Core.Contracts.Managers;
+using Velbedex.Core.Contracts.Repositories;
+using Velbedex.Core.Enums;
+using Velbedex.Core.Managers.General;
+using Velbedex.Core.Models;
+using Velbedex.Core.Models.LocalModels;
 using Velbedex.Core.ViewModels;
 using Xunit;
 
@@ -78,6 +86,57 @@ namespace Velbedex.Core.Tests
             await Run.Until(() => seen.Solutions.Any() && seen.Comments.Any());
             Assert.Equal("Hold the reset key for ten seconds.", seen.Solutions.Single().Description);
             Assert.Equal("<p>Same here on line 3.</p>", seen.Comments.Single().Description);
+        }
+
+        /// <summary>
+        /// A question drafted online and published offline is published by the next pass (here
+        /// the one opening another question runs) and then stored as synchronized, so later
+        /// passes do not publish it again.
+        /// </summary>
+        [Fact]
+        public async Task DraftPublishedOfflineIsPublishedByTheNextPass()
+        {
+            var other = await (await Api.As(_server, 2)).Ask("Valve seat wear", tags: "valves");
+            var run = Run.Start(_server);
+            await run.SignIn(1);
+            var manager = Mvx.Resolve<IQuestionManager>();
+            var draft = await manager.CreateQuestionDraftAsync(new QuestionLocalModel
+            {
+                Title = "Drafted online, posted offline",
+                TagRelations = new[] { new TagRelationModel { Tag = "valves" } },
+            });
+            ((Connectivity)CrossConnectivity.Current).IsConnected = false;
+            try
+            {
+                await manager.PublishQuestionAsync(draft);
+            }
+            finally
+            {
+                ((Connectivity)CrossConnectivity.Current).IsConnected = true;
+            }
+
+            await Mvx.Resolve<SyncManager>().GetQuestionCompleteAsync(other);
+            Assert.Equal(SyncStatusEnum.Synchronized, await Mvx.Resolve<IQuestionsRepository>().GetSyncStatusAsunc(draft.LocalId));
+        }
+
+        /// <summary>
+        /// The timer under the background pass: a zero interval is refused, a one-shot tick can
+        /// start its timer again (as the pass does), and a tick that throws leaves it startable.
+        /// </summary>
+        [Fact]
+        public async Task TimerStartsAgainFromItsTickAndAfterATickThrew()
+        {
+            Assert.Throws<ArgumentOutOfRangeException>(() => new Helpers.Timer(TimeSpan.Zero, () => { }));
+
+            var onceTicks = 0;
+            Helpers.Timer once = null;
+            once = new Helpers.Timer(TimeSpan.FromMilliseconds(10), () => { if (++onceTicks < 3) once.Start(); }, true).Start();
+            await Run.Until(() => onceTicks == 3);
+
+            var ticks = 0;
+            var throwing = new Helpers.Timer(TimeSpan.FromMilliseconds(10), () => { if (++ticks == 1) throw new InvalidOperationException(); }).Start();
+            await Run.Until(() => throwing.Start() != null && ticks > 1);
+            throwing.Stop();
         }
 
         private static async Task<QuestionViewModel> Open(Run run, QuestionsViewModel stream, string title)

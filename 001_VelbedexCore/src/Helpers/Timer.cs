@@ -36,6 +36,11 @@ namespace Velbedex.Core.Helpers
 
         public Timer(TimeSpan interval, Action tick, bool runOnce = false)
         {
+            // A zero interval is refused here too, since Start would then spin without delay.
+            if (interval == TimeSpan.Zero)
+            {
+                throw new ArgumentOutOfRangeException(nameof(interval));
+            }
             _interval = interval;
             this.tick = tick;
             this.runOnce = runOnce;
@@ -77,12 +82,24 @@ namespace Velbedex.Core.Helpers
                 // tick.
                 if (_timerRunning)
                 {
-                    tick.Invoke();
                     if (runOnce)
                     {
-                        // With runOnce the timer stops after the first tick, and a later Start
+                        // With runOnce the timer stops before its one tick, so the tick itself or
+                        // a later Start runs it again, in a loop of its own.
+                        Stop();
+                        tick.Invoke();
+                        return;
+                    }
+                    try
+                    {
+                        tick.Invoke();
+                    }
+                    catch
+                    {
+                        // A tick that throws ends the loop, so the timer stops and a later Start
                         // runs it again.
                         Stop();
+                        throw;
                     }
                 }
             }

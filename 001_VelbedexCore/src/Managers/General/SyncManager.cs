@@ -862,6 +862,7 @@ namespace Velbedex.Core.Managers.General
                         if (questionToPublish.RemoteId != 0)
                         {
                             await PublishQuestionAsync(questionToPublish.RemoteId);
+                            updatedQuestions.Add(questionToPublish);
                         }
                         else
                         {
@@ -1525,8 +1526,8 @@ namespace Velbedex.Core.Managers.General
         {
             var question = await GetQuestionCompleteAsync(questionId);
 
-            // Solution authors are taken without a null check, unlike comment authors.
-            var result = question.Solutions.Select(s => s.User).ToList();
+            // Solutions without an author are skipped, as comments without one are.
+            var result = question.Solutions.Where(s => s.User != null).Select(s => s.User).ToList();
             
             var userFromComments =
                 question.Solutions.SelectMany(
