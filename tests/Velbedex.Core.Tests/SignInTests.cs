@@ -1,9 +1,13 @@
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
 using MvvmCross.Platform;
 using Newtonsoft.Json.Linq;
 using Velbedex.Core.Contracts.Managers;
+using Velbedex.Core.Contracts.Services;
 using Velbedex.Core.ViewModels;
 using Xunit;
 
@@ -34,6 +38,32 @@ namespace Velbedex.Core.Tests
                 Assert.Equal("VelbedexHost", (string)session["model_name"]);
             }
             Assert.True(Mvx.Resolve<ISettingsManager>().DeviceRegistered);
+        }
+
+        /// <summary>
+        /// A server that answers 401 again after a successful token refresh: the call is retried
+        /// once and ends as a failure instead of refreshing without end.
+        /// </summary>
+        [Fact]
+        public async Task A401AfterASuccessfulRefreshEndsTheCall()
+        {
+            var refreshes = 0;
+            var builder = WebApplication.CreateBuilder();
+            builder.WebHost.UseUrls("http://127.0.0.1:0");
+            await using var refusing = builder.Build();
+            refusing.MapPost("/auth/oauth2/token", () => Results.Json(new { access_token = "fresh" + ++refreshes, expires_in = 3600 }));
+            refusing.MapFallback(context => { context.Response.StatusCode = 401; return Task.CompletedTask; });
+            await refusing.StartAsync();
+            Run.Start(_server);
+            var settings = Mvx.Resolve<ISettingsManager>();
+            settings.ShortBaseUrl = VelbedexServerApp.BaseUrl(refusing) + "/";
+            settings.BaseUrl = settings.ShortBaseUrl + "api/v1/";
+            settings.DeviceRegistered = true;
+
+            var call = Mvx.Resolve<IVelbedexApiService>().GetWebSettings();
+            Assert.Same(call, await Task.WhenAny(call, Task.Delay(10000)));
+            Assert.False((await call).IsSuccessful);
+            Assert.Equal(1, refreshes);
         }
 
         [Fact]

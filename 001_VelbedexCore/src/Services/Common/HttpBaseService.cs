@@ -102,7 +102,7 @@ namespace Velbedex.Core.Services.Common
         #endregion
 
         #region HTTP
-        protected async Task<HttpResponse<T>> GetAsync<T>(Uri url, bool useAuthHeader = true)
+        protected async Task<HttpResponse<T>> GetAsync<T>(Uri url, bool useAuthHeader = true, bool retryUnauthorized = true)
             where T : new()
         {
             using (var httpClient = CreateHttpClient(useAuthHeader))
@@ -112,12 +112,12 @@ namespace Velbedex.Core.Services.Common
                     var response = await httpClient.GetAsync(url);
                     return await HandleResponse<T>(response);
                 }
-                catch (UnauthorizedAccessException)
+                catch (UnauthorizedAccessException) when (retryUnauthorized)
                 {
                     // The retry forces the auth header on, even if the first attempt went without
-                    // it. Each failed attempt leads to another refresh.
+                    // it. It runs once: a 401 on the retry comes back as a failed result.
                     await RefreshToken();
-                    return await GetAsync<T>(url, true);
+                    return await GetAsync<T>(url, true, false);
                 }
                 catch (Exception ex)
                 {
@@ -130,7 +130,7 @@ namespace Velbedex.Core.Services.Common
             }
         }
 
-        protected async Task<HttpResponse<T>> PostAsync<T>(Uri url, object payload, bool useAuthHeader = true)
+        protected async Task<HttpResponse<T>> PostAsync<T>(Uri url, object payload, bool useAuthHeader = true, bool retryUnauthorized = true)
             where T : new()
         {
             using (var httpClient = CreateHttpClient(useAuthHeader))
@@ -148,10 +148,10 @@ namespace Velbedex.Core.Services.Common
                     var response = await httpClient.PostAsync(url, content);
                     return await HandleResponse<T>(response);
                 }
-                catch (UnauthorizedAccessException)
+                catch (UnauthorizedAccessException) when (retryUnauthorized)
                 {
                     await RefreshToken();
-                    return await PostAsync<T>(url, payload, true);
+                    return await PostAsync<T>(url, payload, true, false);
                 }
                 catch (Exception ex)
                 {
@@ -164,7 +164,7 @@ namespace Velbedex.Core.Services.Common
             }
         }
 
-        protected async Task<HttpResponse<T>> PostFilesAsync<T>(Uri url, FileDataModel file, bool useAuthHeader = true)
+        protected async Task<HttpResponse<T>> PostFilesAsync<T>(Uri url, FileDataModel file, bool useAuthHeader = true, bool retryUnauthorized = true)
             where T : new()
         {
             using (var httpClient = CreateHttpClient(useAuthHeader))
@@ -193,10 +193,10 @@ namespace Velbedex.Core.Services.Common
                     file.CloseStream();
                     return await HandleResponse<T>(response);
                 }
-                catch (UnauthorizedAccessException)
+                catch (UnauthorizedAccessException) when (retryUnauthorized)
                 {
                     await RefreshToken();
-                    return await PostFilesAsync<T>(url, file, true);
+                    return await PostFilesAsync<T>(url, file, true, false);
                 }
                 catch (Exception ex)
                 {
@@ -209,7 +209,7 @@ namespace Velbedex.Core.Services.Common
             }
         }
 
-        protected async Task<HttpResponse<string>> DownloadFileAsync(Uri url, string fileName, bool useAuthHeader = true)
+        protected async Task<HttpResponse<string>> DownloadFileAsync(Uri url, string fileName, bool useAuthHeader = true, bool retryUnauthorized = true)
         {
             using (var httpClient = CreateHttpClient(useAuthHeader))
             {
@@ -241,10 +241,10 @@ namespace Velbedex.Core.Services.Common
                         Data = strm.FilePath
                     };
                 }
-                catch (UnauthorizedAccessException)
+                catch (UnauthorizedAccessException) when (retryUnauthorized)
                 {
                     await RefreshToken();
-                    return await DownloadFileAsync(url, fileName, true);
+                    return await DownloadFileAsync(url, fileName, true, false);
                 }
                 catch (Exception ex)
                 {
@@ -297,7 +297,7 @@ namespace Velbedex.Core.Services.Common
             }
         }
 
-        protected async Task<HttpResponse> PostWithoutDataAsync(Uri url, object payload, bool useAuthHeader = true)
+        protected async Task<HttpResponse> PostWithoutDataAsync(Uri url, object payload, bool useAuthHeader = true, bool retryUnauthorized = true)
         {
             using (var httpClient = CreateHttpClient(useAuthHeader))
             {
@@ -320,10 +320,10 @@ namespace Velbedex.Core.Services.Common
                         StatusCode = resultOfAction.StatusCode
                     };
                 }
-                catch (UnauthorizedAccessException)
+                catch (UnauthorizedAccessException) when (retryUnauthorized)
                 {
                     await RefreshToken();
-                    return await PostWithoutDataAsync(url, payload, true);
+                    return await PostWithoutDataAsync(url, payload, true, false);
                 }
                 catch (Exception ex)
                 {
@@ -353,7 +353,7 @@ namespace Velbedex.Core.Services.Common
             }
         }
 
-        protected async Task<HttpResponse> DeleteWithoutDataAsync(Uri url, bool useAuthHeader = true)
+        protected async Task<HttpResponse> DeleteWithoutDataAsync(Uri url, bool useAuthHeader = true, bool retryUnauthorized = true)
         {
             HttpClient httpClient = null;
 
@@ -367,11 +367,11 @@ namespace Velbedex.Core.Services.Common
                 var result = await httpClient.DeleteAsync(url);
                 return new HttpResponse() { IsSuccessful = result.IsSuccessStatusCode };
             }
-            catch (UnauthorizedAccessException)
+            catch (UnauthorizedAccessException) when (retryUnauthorized)
             {
                 await RefreshToken();
                 // Unlike Get and Post, the retry keeps the caller's useAuthHeader value.
-                return await DeleteWithoutDataAsync(url, useAuthHeader);
+                return await DeleteWithoutDataAsync(url, useAuthHeader, false);
             }
             catch (Exception ex)
             {
@@ -383,7 +383,7 @@ namespace Velbedex.Core.Services.Common
             }            
         }
 
-        protected async Task<HttpResponse<T>> PutAsync<T>(Uri uri, object payload, bool useAuthHeader = true)
+        protected async Task<HttpResponse<T>> PutAsync<T>(Uri uri, object payload, bool useAuthHeader = true, bool retryUnauthorized = true)
             where T : new()
         {
             HttpClient httpClient = null;
@@ -398,10 +398,10 @@ namespace Velbedex.Core.Services.Common
                 var response = await httpClient.PutAsync(uri, content);
                 return await HandleResponse<T>(response);
             }
-            catch (UnauthorizedAccessException)
+            catch (UnauthorizedAccessException) when (retryUnauthorized)
             {
                 await RefreshToken();
-                return await PutAsync<T>(uri, payload, useAuthHeader);
+                return await PutAsync<T>(uri, payload, useAuthHeader, false);
             }
             catch (Exception ex)
             {
@@ -413,7 +413,7 @@ namespace Velbedex.Core.Services.Common
             }            
         }
 
-        protected async Task<HttpResponse> PutWithoutDataAsync(Uri uri, bool useAuthHeader = true)
+        protected async Task<HttpResponse> PutWithoutDataAsync(Uri uri, bool useAuthHeader = true, bool retryUnauthorized = true)
         {
             HttpClient httpClient = null;
 
@@ -427,10 +427,10 @@ namespace Velbedex.Core.Services.Common
                 var result = await httpClient.PutAsync(uri, new StringContent(string.Empty));
                 return new HttpResponse() { IsSuccessful = result.IsSuccessStatusCode };
             }
-            catch (UnauthorizedAccessException)
+            catch (UnauthorizedAccessException) when (retryUnauthorized)
             {
                 await RefreshToken();
-                return await PutWithoutDataAsync(uri, useAuthHeader);
+                return await PutWithoutDataAsync(uri, useAuthHeader, false);
             }
             catch (Exception ex)
             {
