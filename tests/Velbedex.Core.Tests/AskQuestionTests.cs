@@ -20,6 +20,7 @@ namespace Velbedex.Core.Tests
         {
             var bruno = await Api.As(_server, 2);
             await bruno.Ask("Which sealant for the flange?", tags: "flange");
+            await bruno.Ask("Rotor notes from the lab", null, "r&d", "rotor");
 
             var run = Run.Start(_server);
             await run.SignIn(1);
@@ -30,6 +31,10 @@ namespace Velbedex.Core.Tests
             var ask = await run.Shown<AskQuestionViewModel>();
             run.Enter("set SearchText Which torque for the flange bolts?");
             run.Enter("run EditTagsCommand");
+            // Typed text with '&' in it is looked up whole.
+            run.Enter("set Tag r&d");
+            await Run.Until(() => ask.TagsSuggestionList?.Contains("r&d") == true);
+            Assert.Equal(new[] { "r&d" }, ask.TagsSuggestionList);
             run.Enter("set Tag flan");
             await Run.Until(() => ask.TagsSuggestionList?.Contains("flange") == true);
             run.Enter("set SelectedTagsSuggestion flange");

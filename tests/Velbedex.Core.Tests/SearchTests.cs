@@ -35,5 +35,25 @@ namespace Velbedex.Core.Tests
             var question = await run.Shown<QuestionViewModel>();
             await Run.Until(() => question.QuestionTitle == "Hydraulic pump noise at startup");
         }
+
+        /// <summary>
+        /// Search text with '#' or '&amp;' in it reaches the server whole.
+        /// </summary>
+        [Fact]
+        public async Task SearchTextWithReservedCharactersIsSentWhole()
+        {
+            var bruno = await Api.As(_server, 2);
+            await bruno.Ask("Pump #2 leaks at the R&D bench", tags: "pumps");
+            await bruno.Ask("Pump #3 hums", tags: "pumps");
+
+            var run = Run.Start(_server);
+            var main = await run.SignIn(1);
+            run.Phone.Presenter.OpenTab("Search");
+            var search = main.SearchViewModel;
+            run.Enter("set IsInSearchMode true");
+            run.Enter("set SearchText pump #2 R&D");
+            await Run.Until(() => search.FoundQuestions.Count > 0);
+            Assert.Equal(new[] { "Pump #2 leaks at the R&D bench" }, search.FoundQuestions.Select(q => q.Title));
+        }
     }
 }

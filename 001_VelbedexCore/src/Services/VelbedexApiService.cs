@@ -132,8 +132,9 @@ namespace Velbedex.Core.Services
             var uriString = $"{_settings.BaseUrl}attachments/{fileId}";
             var uri = new Uri(uriString);
 
-            // The response is ignored, so a failed delete passes silently.
-            await DeleteWithoutDataAsync(uri, true);
+            var response = await DeleteWithoutDataAsync(uri, true);
+
+            RequestResult(response);
         }
 
         public async Task<QuestionFullApiModel> GetQuestionCompleteAsync(int id)
@@ -172,8 +173,8 @@ namespace Velbedex.Core.Services
                 return new QuestionStreamApiModel();
             }
 
-            // The query is inserted without escaping, so reserved characters alter the URL.
-            var uriString = $"{_settings.BaseUrl}stream?offset={offset}&limit={limit}&query={query}";
+            // The query is escaped, so reserved characters such as '&' or '#' stay in its text.
+            var uriString = $"{_settings.BaseUrl}stream?offset={offset}&limit={limit}&query={Uri.EscapeDataString(query)}";
             var uri = new Uri(uriString);
 
             var response = await GetAsync<QuestionStreamApiModel>(uri, true);
@@ -434,8 +435,8 @@ namespace Velbedex.Core.Services
 
         public async Task<HttpResponse<TagSuggestionResponseModel>> SearchAutocompleteTags(string query)
         {
-            // The result count is fixed at 5, and the query is not escaped.
-            var uriString = $"{_settings.BaseUrl}search/tags?limit=5&offset=0&query={query}";
+            // The result count is fixed at 5, and the query is escaped.
+            var uriString = $"{_settings.BaseUrl}search/tags?limit=5&offset=0&query={Uri.EscapeDataString(query)}";
             var uri = new Uri(uriString);
             var response = await GetAsync<TagSuggestionResponseModel>(uri, true);
 
@@ -458,7 +459,7 @@ namespace Velbedex.Core.Services
             // query keeps the server's default order.
             var descriptor = string.IsNullOrEmpty(query) ? "&sort=firstname": string.Empty;
 
-            var uriString = $"{_settings.BaseUrl}users?include_deleted=false&query={query}&limit=5{descriptor}";
+            var uriString = $"{_settings.BaseUrl}users?include_deleted=false&query={Uri.EscapeDataString(query ?? string.Empty)}&limit=5{descriptor}";
             var uri = new Uri(uriString);
 
             var response = await GetAsync<UserListApiModel>(uri, true);
