@@ -23,6 +23,11 @@ namespace Velbedex.Core.Models
         private int _dotIndex = -1;
 
         /// <summary>
+        /// The full name.
+        /// </summary>
+        private string _fullName;
+
+        /// <summary>
         /// The identifier.
         /// </summary>
         private int _id = -1;
@@ -102,7 +107,15 @@ namespace Velbedex.Core.Models
         /// Gets or sets the full name.
         /// </summary>
         /// <value>The full name.</value>
-        public string FullName { get; set; }
+        public string FullName
+        {
+            get => _fullName;
+            set
+            {
+                _fullName = value;
+                _dotIndex = -1;
+            }
+        }
 
         /// <summary>
         /// Gets or sets the full path to the file.
@@ -118,8 +131,8 @@ namespace Velbedex.Core.Models
         {
             get
             {
-                // The dot position is cached on first use, so changing FullName later leaves it
-                // stale; a name with no dot is searched again each time.
+                // The dot position is cached on first use until FullName changes; a name with no
+                // dot is searched again each time.
                 if (_dotIndex == -1)
                 {
                     _dotIndex = FullName.LastIndexOf('.');
