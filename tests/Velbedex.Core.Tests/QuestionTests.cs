@@ -61,7 +61,8 @@ namespace Velbedex.Core.Tests
         {
             var anna = await Api.As(_server, 1);
             var title = "Valve leaks " + Guid.NewGuid().ToString("N").Substring(0, 6);
-            await anna.Ask(title, "<p>Drops under the valve.</p>", "maintenance");
+            var questionId = await anna.Ask(title, "<p>Drops under the valve.</p>", "maintenance");
+            await anna.Upload($"questions/{questionId}/attachments", "seal.txt", new byte[] { 1, 2, 3 });
 
             var run = Run.Start(_server);
             await run.SignIn(1);
@@ -75,12 +76,17 @@ namespace Velbedex.Core.Tests
             Assert.Equal(title, ask.SearchText);
             Assert.Equal("<p>Drops under the valve.</p>", ask.DescriptionText);
 
+            // An attachment removed on the attachment page, left with Back, stays.
+            run.Enter("run EditAttachmentsCommand");
+            run.Enter("run RemoveFileCommand EditFilesList 1");
+            run.Enter("run BackButtonCommand");
             run.Enter($"set SearchText {title} at the seal");
             run.Enter("run NextButtonCommand");
             await Run.Until(() => run.Screen == question);
             run.Enter("run RefreshCommand");
             // Both reloads end first: one ending after the delete would close the screen itself.
             await Run.Until(() => question.QuestionTitle == title + " at the seal" && !question.IsRefreshing && !question.IsDataLoading);
+            Assert.Equal("seal.txt", question.Attachments.Single().Name);
 
             run.Enter("run MenuCommand");
             run.Enter($"run MenuItems {QuestionScreens.MenuItem(question, "question_menu_delete")}");

@@ -923,8 +923,8 @@ namespace Velbedex.Core.ViewModels
         private void RemoveFile(FileDataModel file)
         {
             // Only files already on the server (Uploaded with a positive Id) are queued for
-            // deletion when the question is posted. Files that are only picked are just dropped
-            // from the list.
+            // deletion when the question is posted, unless the page is left with Back. Files that
+            // are only picked are just dropped from the list.
             if (file.Uploaded && file.Id > 0)
             {
                 _filesToDelete.Add(file.Id);
@@ -946,6 +946,9 @@ namespace Velbedex.Core.ViewModels
             RaisePropertyChanged(() => CanPostQuestion);
             // Tags or the title may have changed, and SymbolsCount depends on both.
             RaisePropertyChanged(() => SymbolsCount);
+            // Done has already replaced Files; after Back they are unchanged, so a file removed on
+            // the attachment page and still in Files is not deleted from the server.
+            _filesToDelete.RemoveAll(id => Files.Any(f => f.Id == id));
             NavigateBackFromAdditionalPage?.Invoke(this, EventArgs.Empty);
         }
 

@@ -1105,7 +1105,7 @@ namespace Velbedex.Core.ViewModels
         private void EditAttachments()
 		{
 			// Editing works on a copy, so a cancel leaves Files as it was. Removals of uploaded
-			// files are still queued in _filesToDelete even if the edit is cancelled.
+			// files queued in _filesToDelete are dropped again when the edit is cancelled.
 			EditFilesList = new MvxObservableCollection<Velbedex.Core.Models.FileDataModel>(Files);
 			IsEditingAttachments = true;
 			ToAttachmentEditMode?.Invoke(this, EventArgs.Empty);
@@ -1340,6 +1340,9 @@ namespace Velbedex.Core.ViewModels
         /// </summary>
 		private void CloseEditAttachments()
 		{
+			// After a cancel Files is unchanged, so a removed file still in Files is not deleted
+			// from the server.
+			this._filesToDelete.RemoveAll(id => this.Files.Any(f => f.Id == id));
 			IsEditingAttachments = false;
 			OpenAddMenu?.Invoke(this, EventArgs.Empty);
             this._isAddMenuOpened = true;
