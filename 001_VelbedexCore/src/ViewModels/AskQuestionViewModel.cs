@@ -733,8 +733,8 @@ namespace Velbedex.Core.ViewModels
 
                         // Offline, the prompt appears whenever any file is listed, uploaded or
                         // not, or a deletion is queued. Answering Yes lets the post go ahead, but
-                        // UploadFiles then returns early, so no file is uploaded or deleted and
-                        // the queued ids stay queued.
+                        // UploadFiles then returns early, so no file is uploaded or deleted, and
+                        // ResetView drops the queued ids after the post.
                         if (!CrossConnectivity.Current.IsConnected)
                         {
                             if (_files.Count > 0 || _filesToDelete.Count > 0)
@@ -1075,6 +1075,7 @@ namespace Velbedex.Core.ViewModels
             SearchText = string.Empty;
             Files.Clear();
             Tags.Clear();
+            _filesToDelete.Clear();
         }
 
         private async void AskQuestionViewModel_MentioningTextChanged(object sender, string e)

@@ -797,6 +797,7 @@ namespace Velbedex.Core.ViewModels
             SearchText = String.Empty;
             this.Files.Clear();
             this.Tags.Clear();
+            this._filesToDelete.Clear();
         }
 
         /// <summary>
