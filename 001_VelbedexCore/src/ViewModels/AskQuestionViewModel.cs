@@ -982,7 +982,7 @@ namespace Velbedex.Core.ViewModels
         {
             // Whitespace-only text clears the results without a request. Otherwise the search
             // fetches the first 50 matches. A null result keeps the previous list, and errors are
-            // only logged.
+            // only logged. Results of a text that has changed meanwhile are dropped.
             if (string.IsNullOrWhiteSpace(_searchText))
             {
                 FoundQuestions = new List<QuestionLocalModel>();
@@ -991,8 +991,9 @@ namespace Velbedex.Core.ViewModels
 
             try
             {
-                var questions = await _questionManager.SearchQuestionsAsync(_searchText, 0, 50);
-                if (questions != null)
+                var query = _searchText;
+                var questions = await _questionManager.SearchQuestionsAsync(query, 0, 50);
+                if (questions != null && query == _searchText)
                 {
                     FoundQuestions = new List<QuestionLocalModel>(questions);
                 }

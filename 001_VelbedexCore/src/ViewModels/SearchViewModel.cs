@@ -300,7 +300,7 @@ namespace Velbedex.Core.ViewModels
                 RaisePropertyChanged(() => ClearSearchFieldButtonVisible);
                 // While editing an existing question the title change is not used as a search
                 // query. SearchQuestions is started without being awaited, so results arrive
-                // later, and an older query can finish after a newer one.
+                // later; those of an older query that finishes after a newer one are dropped.
                 if (IsEditingQuestion == false)
                 {
                     SearchQuestions();
@@ -504,11 +504,13 @@ namespace Velbedex.Core.ViewModels
             try
             {
                 // Only the first page of at most 50 matches is requested.
-                var result = await _questionManager.SearchQuestionsAsync(_searchText, 0, 50);
+                var query = _searchText;
+                var result = await _questionManager.SearchQuestionsAsync(query, 0, 50);
 
-                // A null result leaves the previous results on screen. Exceptions are logged and
-                // swallowed so that typing never surfaces an error.
-                if (result != null)
+                // A null result leaves the previous results on screen, and so do the results of a
+                // text that has changed meanwhile. Exceptions are logged and swallowed so that
+                // typing never surfaces an error.
+                if (result != null && query == _searchText)
                 {
                     FoundQuestions = result.ToList();
                 }
