@@ -114,8 +114,8 @@ namespace Velbedex.Core.ViewModels
             if (_question != null)
             {
                 SearchText = _question.Title;
-                Tags = new ObservableCollection<Tag>(_question.TagRelations?.Select(v => new Tag() { FullText = v.Tag }));
-                DescriptionText = _question.Description;
+                Tags = new ObservableCollection<Tag>(_question.TagRelations?.Select(v => new Tag() { FullText = v.Tag }) ?? Enumerable.Empty<Tag>());
+                DescriptionText = _question.Description ?? string.Empty;
                 if (_question.Attachments != null)
                 {
                     foreach (var attachment in _question.Attachments)

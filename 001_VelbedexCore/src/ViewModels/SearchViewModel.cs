@@ -1702,7 +1702,7 @@ namespace Velbedex.Core.ViewModels
                 // Null tag relations give an empty tag set, which shows the insufficient-tags
                 // message.
                 this.Tags = new ObservableCollection<Tag>(_question.TagRelations?.Select(v => new Tag { FullText = v.Tag }) ?? Enumerable.Empty<Tag>());
-                this.DescriptionText = this._question.Description;
+                this.DescriptionText = this._question.Description ?? string.Empty;
                 if (this._question.Attachments != null)
                 {
                     foreach (var attachment in this._question.Attachments)
