@@ -32,6 +32,10 @@ namespace Velbedex.Core.Tests
             run.Phone.Presenter.OpenTab("Notifications");
             var notifications = await run.Shown<NotificationsViewModel>();
             await Run.Until(() => notifications.Notifications.Count == 20 && !notifications.IsDataLoading);
+            // A page that does not arrive offline is asked for again.
+            run.Enter("offline");
+            run.Enter("more");
+            run.Enter("online");
             run.Enter("more");
             await Run.Until(() => notifications.Notifications.Count == 24);
             Assert.Equal(new[] { "mention_in_comment", "share_solution", "share_question" },
@@ -67,6 +71,12 @@ namespace Velbedex.Core.Tests
             var commented = await run.Shown<SolutionViewModel>();
             await Run.Until(() => commented.SelectedTabIndex == 1);
             Assert.Contains("Anna Berg", Assert.Single(commented.Comments).Description);
+
+            // The connection lost: loading more fails quietly and stops.
+            await _server.App.StopAsync();
+            await notifications.LoadMoreNotifications();
+            Assert.False(notifications.IsLoadingMore);
+            Assert.Equal(20, notifications.Notifications.Count);
         }
     }
 }

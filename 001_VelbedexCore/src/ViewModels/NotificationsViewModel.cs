@@ -373,19 +373,32 @@ namespace Velbedex.Core.ViewModels
             if (_totalNotificationsCount > Notifications.Count)
             {
                 IsLoadingMore = true;
-                // The page index moves forward before the request is made.
-                _offset++;
-                var response = await _velbedexApiService.GetNotificationsAsync(false, _offset, 20);
-                if (response?.Items != null)
+                try
                 {
-                    foreach (var item in response.Items)
+                    // The page index moves forward only when the page arrives, so a page that
+                    // fails (offline, or the request throws) is asked for again next time.
+                    var response = await _velbedexApiService.GetNotificationsAsync(false, _offset + 1, 20);
+                    // A full load started meanwhile has dropped the shown pages, so this page is
+                    // dropped too.
+                    if (response?.Items != null && !IsDataLoading)
                     {
-                        // Mentions are converted the same way as on the first page.
-                        item.Content = UserMentioningConverter.Convert(item.Content, false);
-                        Notifications.Add(item);
+                        _offset++;
+                        foreach (var item in response.Items)
+                        {
+                            // Mentions are converted the same way as on the first page.
+                            item.Content = UserMentioningConverter.Convert(item.Content, false);
+                            Notifications.Add(item);
+                        }
                     }
                 }
-                IsLoadingMore = false;
+                catch (Exception ex)
+                {
+                    _logger.LogException(ex, "Loading more notifications");
+                }
+                finally
+                {
+                    IsLoadingMore = false;
+                }
             }
         }
 
