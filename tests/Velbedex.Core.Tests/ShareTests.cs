@@ -20,6 +20,11 @@ namespace Velbedex.Core.Tests
             run.Enter("set UserName Chiara");
             run.Enter("set IsAutocompleteOpen true");
             await Run.Until(() => share.AutocompleteUsers.Count == 1);
+            // Text that matches no one leaves no suggestion of the earlier text.
+            run.Enter("set UserName Chiarx");
+            await Run.Until(() => share.AutocompleteUsers.Count == 0 && !share.IsAutocompleteOpen);
+            run.Enter("set UserName Chiara");
+            await Run.Until(() => share.AutocompleteUsers.Count == 1);
             run.Enter("run UserClick AutocompleteUsers 1");
             run.Enter("set Message " + message);
             run.Enter("run ShareCommand");

@@ -150,6 +150,10 @@ namespace Velbedex.Core.Tests
                 var recommend = await run.Shown<RecommendExpertViewModel>();
                 run.Enter("set UserName Chiara");
                 await Run.Until(() => recommend.AutocompleteUsers.Count == 1);
+                run.Enter("set UserName Chiarx");
+                await Run.Until(() => recommend.AutocompleteUsers.Count == 0);
+                run.Enter("set UserName Chiara");
+                await Run.Until(() => recommend.AutocompleteUsers.Count == 1);
                 run.Enter("run UserClick AutocompleteUsers 1");
                 Assert.True(recommend.CanRecommend);
                 run.Enter("run RecommendCommand");

@@ -134,10 +134,15 @@ namespace Velbedex.Core.ViewModels
 			{
 				var result = await _userManager.GetUserListAsync(e);
 
-				// An empty or null result keeps the previous suggestion list.
+				// An empty or null result empties the suggestion list, so no user of an earlier
+				// text stays selectable.
 				if (result != null && result.Count() > 0)
 				{
 					MentionedUsers = new MvxObservableCollection<UserModel>(result);
+				}
+				else
+				{
+					MentionedUsers = new MvxObservableCollection<UserModel>();
 				}
 			}
 			catch (Exception ex)

@@ -299,11 +299,15 @@ namespace Velbedex.Core.ViewModels
         {
             try {
                 var users = await _userManager.GetUserListAsync(e);
-                // An empty or null result leaves the previous suggestion list in place instead of
-                // clearing it.
+                // An empty or null result empties the suggestion list, so no user of an earlier
+                // text stays selectable.
                 if (users != null && users.Count() > 0)
                 {
                     MentionedUsers = new MvxObservableCollection<UserModel>(users);
+                }
+                else
+                {
+                    MentionedUsers = new MvxObservableCollection<UserModel>();
                 }
                
             }

@@ -1084,11 +1084,15 @@ namespace Velbedex.Core.ViewModels
             try
             {
                 var users = await _userManager.GetUserListAsync(e);
-                // An empty or null result keeps the previous suggestion list. Errors are
-                // swallowed.
+                // An empty or null result empties the suggestion list, so no user of an earlier
+                // text stays selectable. Errors are swallowed.
                 if (users != null && users.Count() > 0)
                 {
                     MentionedUsers = new MvxObservableCollection<UserModel>(users);
+                }
+                else
+                {
+                    MentionedUsers = new MvxObservableCollection<UserModel>();
                 }
             }
             catch (Exception ex)

@@ -155,7 +155,13 @@ namespace Velbedex.Core.ViewModels
             try
             {
                 var results = await _userManager.GetUserListAsync(e);
-                // An empty or null result keeps the previous suggestions on screen.
+                // The search of a text typed over meanwhile is dropped; the newer text has its own.
+                if (e != UserName)
+                {
+                    return;
+                }
+                // An empty or null result empties the suggestions, so none of an earlier text
+                // stays selectable.
                 if (results != null && results.Count() > 0)
                 {
                     AutocompleteUsers = new MvxObservableCollection<UserModel>(results);
@@ -169,6 +175,10 @@ namespace Velbedex.Core.ViewModels
                     {
                         AutocompleteUsers.Remove(AutocompleteUsers.FirstOrDefault(x => x.Id == currentUser.Id));
                     }
+                }
+                else
+                {
+                    AutocompleteUsers = new MvxObservableCollection<UserModel>();
                 }
             }
             catch (Exception exception)

@@ -1582,10 +1582,15 @@ namespace Velbedex.Core.ViewModels
 			try
 			{
                 var users = await this._userManager.GetUserListAsync(e);
-                // An empty result keeps the old suggestion list rather than clearing it.
+                // An empty result clears the suggestion list, so no user of an earlier text stays
+                // selectable.
                 if (users != null && users.Count() > 0)
                 {
                     this.MentionedUsers = new MvxObservableCollection<UserModel>(users);
+                }
+                else
+                {
+                    this.MentionedUsers = new MvxObservableCollection<UserModel>();
                 }
 			}
 			catch (Exception ex)

@@ -174,6 +174,11 @@ namespace Velbedex.Core.ViewModels
             try
             {
                 var users = await _userManager.GetUserListAsync(e);
+                // The search of a text typed over meanwhile is dropped; the newer text has its own.
+                if (e != UserName)
+                {
+                    return;
+                }
                 if (users != null && users.Count() > 0)
                 {
                     // Replacing the whole collection raises one change for AutocompleteUsers
@@ -189,6 +194,13 @@ namespace Velbedex.Core.ViewModels
                     }
                     // IsAutocompleteOpen depends on AutocompleteUsers.Count, so it is re-raised
                     // after the list changes.
+                    RaisePropertyChanged(() => IsAutocompleteOpen);
+                }
+                else
+                {
+                    // No match empties the suggestions, so none of an earlier text stays
+                    // selectable.
+                    AutocompleteUsers = new MvxObservableCollection<UserModel>();
                     RaisePropertyChanged(() => IsAutocompleteOpen);
                 }
             }
