@@ -34,10 +34,13 @@ namespace Velbedex.Core.Tests
             // Submit on the untouched page does nothing: the page stays, nothing is sent.
             run.Enter("run SubmitCommand");
             Assert.Same(page, run.Screen);
+            var enabled = false;
+            page.SubmitCommand.CanExecuteChanged += (sender, e) => enabled = page.SubmitCommand.CanExecute(null);
             run.Enter("set IsUserMentioning true");
             run.Enter("set MentioningText Bru");
             await Run.Until(() => page.MentionedUsers?.Any(u => u.Username == "Bruno Costa") == true);
             run.Enter("set CommentText Thanks <a href=\"/user/2\">Bruno Costa</a>");
+            Assert.True(enabled);
             run.Enter("run SubmitCommand");
             await Run.Until(() => run.Screen == question && question.Comments.Count == 1 && !question.IsDataLoading);
             Assert.Equal("<p>Thanks [~Bruno Costa|id:2]</p>", question.Comments.Single().Description);

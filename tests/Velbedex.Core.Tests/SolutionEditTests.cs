@@ -36,11 +36,15 @@ namespace Velbedex.Core.Tests
             // Submit on the untouched page does nothing: the page stays, nothing is sent.
             run.Enter("run SubmitCommand");
             Assert.Same(add, run.Screen);
+            // Text enables Submit, and a bound button hears of it.
+            var enabled = false;
+            add.SubmitCommand.CanExecuteChanged += (sender, e) => enabled = add.SubmitCommand.CanExecute(null);
             run.Enter("set IsUserMentioning true");
             run.Enter("set MentioningText Chi");
             await Run.Until(() => add.MentionedUsers?.Any(u => u.Username == "Chiara Dahl") == true);
             run.Enter("run SelectedMentionUser MentionedUsers 1");
             run.Enter("set SolutionText <p>Ask <a href=\"/user/3\">Chiara Dahl</a> about the valve.</p>");
+            Assert.True(enabled);
             run.Enter("run UploadCommand");
             run.Enter(file);
             await Run.Until(() => add.Files.Count == 1);

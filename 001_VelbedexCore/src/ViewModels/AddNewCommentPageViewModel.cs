@@ -48,6 +48,8 @@ namespace Velbedex.Core.ViewModels
 			set
 			{
 				SetProperty(ref _commentText, value);
+				// Submit can run only with text, so a bound button is told when that changes.
+				_submitCommand?.RaiseCanExecuteChanged();
 			}
 		}
 

@@ -66,6 +66,8 @@ namespace Velbedex.Core.ViewModels
             set
             {
                 SetProperty(ref _solutionText, value);
+                // Submit can run only with text, so a bound button is told when that changes.
+                _submitCommand?.RaiseCanExecuteChanged();
             }
         }
 
