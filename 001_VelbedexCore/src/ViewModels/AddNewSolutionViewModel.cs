@@ -237,9 +237,8 @@ namespace Velbedex.Core.ViewModels
                 return;
             }
 
-            // This overload matches duplicates on stream length alone. Two files of equal size
-            // count as the same file here, even if their names differ.
-            var file = _files.FirstOrDefault(f => f.DataLength == stream.Length);
+            // As in the other overload, a duplicate matches both the stream length and the name.
+            var file = _files.FirstOrDefault(f => f.DataLength == stream.Length && f.FullName == name);
             if (file != null)
             {
                 ShowDelayedMessage("File already added!");
