@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using MvvmCross.Core.ViewModels;
@@ -109,6 +110,18 @@ namespace Velbedex.Core.Tests
             Assert.Equal(1, solution.Rates.Total);
             Assert.Equal(5, solution.Rates.Average);
             Assert.Equal("Worked for me.", Assert.Single(solution.Comments).Description);
+
+            // A refresh that brings another comment updates the comments tab's title and state.
+            var raised = new List<string>();
+            solution.PropertyChanged += (sender, e) => { lock (raised) raised.Add(e.PropertyName); };
+            await chiara.Send("POST", $"solutions/{ids.Solution}/comments", new { description = "Me too." });
+            run.Enter("run RefreshCommand");
+            await Run.Until(() => solution.Comments.Count == 2 && !solution.IsRefreshing);
+            lock (raised)
+            {
+                Assert.Contains("SecondTitle", raised);
+                Assert.Contains("HasComments", raised);
+            }
 
             run.Enter("run RequestValidationCommand");
             var bruno = await Api.As(_server, 2);

@@ -326,13 +326,13 @@ namespace Velbedex.Core.ViewModels
 		{
 			get
 			{
-				// Reading the property can replace the cached command, so after this branch runs
-				// the fallback below returns the update command too.
+				// The update command is not cached, so once this branch no longer applies the
+				// fallback below asks for validation again.
 				if (IsExpired && IsMine)
 				{
 					if (Last_Requested.HasValue)
 					{
-						return _requestVerification = new MvxAsyncCommand(async () =>
+						return new MvxAsyncCommand(async () =>
 						{
 							await _solutionsManager.UpdateSolutionAsync(Description, _id);
 							IsExpired = false;
@@ -372,6 +372,7 @@ namespace Velbedex.Core.ViewModels
 						Comments.Remove(comment);
 						RaisePropertyChanged(() => SecondTitle);
 						RaisePropertyChanged(() => IsSecondTitleUpdated);
+						RaisePropertyChanged(() => HasComments);
 					}
 					catch (Exception ex)
 					{
@@ -649,8 +650,8 @@ namespace Velbedex.Core.ViewModels
 			{
 				var user = await _userManager.GetUserInfoAsync();
 				_currentUser = user;
-				// If the user lookup fails, _currentUser stays null and the later LoadComments
-				// call throws at _currentUser.Id, which lands in the question catch block.
+				// If the user lookup fails, _currentUser stays null, and LoadComments then counts
+				// every comment with an author as another user's.
 				IsMine = _currentUser.Id == parameter.CreatorId;
 				Rates.IsMain = IsMine;
 			}
@@ -760,7 +761,7 @@ namespace Velbedex.Core.ViewModels
 				{
 					hasUser = true;
 				}
-				else if (comment.User?.Id == _currentUser.Id)
+				else if (comment.User?.Id == _currentUser?.Id)
 				{
 					hasUser = true;
 				}
@@ -806,6 +807,9 @@ namespace Velbedex.Core.ViewModels
 				{
 					Comments.Add(comment);
 				}
+				// The tab title and the empty state count the comments.
+				RaisePropertyChanged(() => SecondTitle);
+				RaisePropertyChanged(() => HasComments);
 
 				LoadComments();
 				CheckSolutionState();
