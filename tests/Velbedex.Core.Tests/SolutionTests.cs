@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using MvvmCross.Core.ViewModels;
@@ -110,6 +111,18 @@ namespace Velbedex.Core.Tests
             Assert.Equal(5, solution.Rates.Average);
             Assert.Equal("Worked for me.", Assert.Single(solution.Comments).Description);
 
+            // A refresh that brings another comment updates the comments tab's title and state.
+            var raised = new List<string>();
+            solution.PropertyChanged += (sender, e) => { lock (raised) raised.Add(e.PropertyName); };
+            await chiara.Send("POST", $"solutions/{ids.Solution}/comments", new { description = "Me too." });
+            run.Enter("run RefreshCommand");
+            await Run.Until(() => solution.Comments.Count == 2 && !solution.IsRefreshing);
+            lock (raised)
+            {
+                Assert.Contains("SecondTitle", raised);
+                Assert.Contains("HasComments", raised);
+            }
+
             run.Enter("run RequestValidationCommand");
             var bruno = await Api.As(_server, 2);
             await Run.Until(() => bruno.Notifications().Result.Any(n => n.GetProperty("type").GetString() == "validation_request"));
@@ -148,6 +161,10 @@ namespace Velbedex.Core.Tests
             {
                 run.Enter("run RecommendExpertCommand");
                 var recommend = await run.Shown<RecommendExpertViewModel>();
+                run.Enter("set UserName Chiara");
+                await Run.Until(() => recommend.AutocompleteUsers.Count == 1);
+                run.Enter("set UserName Chiarx");
+                await Run.Until(() => recommend.AutocompleteUsers.Count == 0);
                 run.Enter("set UserName Chiara");
                 await Run.Until(() => recommend.AutocompleteUsers.Count == 1);
                 run.Enter("run UserClick AutocompleteUsers 1");

@@ -66,6 +66,8 @@ namespace Velbedex.Core.ViewModels
             set
             {
                 SetProperty(ref _solutionText, value);
+                // Submit can run only with text, so a bound button is told when that changes.
+                _submitCommand?.RaiseCanExecuteChanged();
             }
         }
 
@@ -235,9 +237,8 @@ namespace Velbedex.Core.ViewModels
                 return;
             }
 
-            // This overload matches duplicates on stream length alone. Two files of equal size
-            // count as the same file here, even if their names differ.
-            var file = _files.FirstOrDefault(f => f.DataLength == stream.Length);
+            // As in the other overload, a duplicate matches both the stream length and the name.
+            var file = _files.FirstOrDefault(f => f.DataLength == stream.Length && f.FullName == name);
             if (file != null)
             {
                 ShowDelayedMessage("File already added!");
@@ -299,11 +300,15 @@ namespace Velbedex.Core.ViewModels
         {
             try {
                 var users = await _userManager.GetUserListAsync(e);
-                // An empty or null result leaves the previous suggestion list in place instead of
-                // clearing it.
+                // An empty or null result empties the suggestion list, so no user of an earlier
+                // text stays selectable.
                 if (users != null && users.Count() > 0)
                 {
                     MentionedUsers = new MvxObservableCollection<UserModel>(users);
+                }
+                else
+                {
+                    MentionedUsers = new MvxObservableCollection<UserModel>();
                 }
                
             }

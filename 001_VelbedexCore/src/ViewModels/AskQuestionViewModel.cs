@@ -114,8 +114,8 @@ namespace Velbedex.Core.ViewModels
             if (_question != null)
             {
                 SearchText = _question.Title;
-                Tags = new ObservableCollection<Tag>(_question.TagRelations?.Select(v => new Tag() { FullText = v.Tag }));
-                DescriptionText = _question.Description;
+                Tags = new ObservableCollection<Tag>(_question.TagRelations?.Select(v => new Tag() { FullText = v.Tag }) ?? Enumerable.Empty<Tag>());
+                DescriptionText = _question.Description ?? string.Empty;
                 if (_question.Attachments != null)
                 {
                     foreach (var attachment in _question.Attachments)
@@ -733,8 +733,8 @@ namespace Velbedex.Core.ViewModels
 
                         // Offline, the prompt appears whenever any file is listed, uploaded or
                         // not, or a deletion is queued. Answering Yes lets the post go ahead, but
-                        // UploadFiles then returns early, so no file is uploaded or deleted and
-                        // the queued ids stay queued.
+                        // UploadFiles then returns early, so no file is uploaded or deleted, and
+                        // ResetView drops the queued ids after the post.
                         if (!CrossConnectivity.Current.IsConnected)
                         {
                             if (_files.Count > 0 || _filesToDelete.Count > 0)
@@ -923,8 +923,8 @@ namespace Velbedex.Core.ViewModels
         private void RemoveFile(FileDataModel file)
         {
             // Only files already on the server (Uploaded with a positive Id) are queued for
-            // deletion when the question is posted. Files that are only picked are just dropped
-            // from the list.
+            // deletion when the question is posted, unless the page is left with Back. Files that
+            // are only picked are just dropped from the list.
             if (file.Uploaded && file.Id > 0)
             {
                 _filesToDelete.Add(file.Id);
@@ -946,6 +946,9 @@ namespace Velbedex.Core.ViewModels
             RaisePropertyChanged(() => CanPostQuestion);
             // Tags or the title may have changed, and SymbolsCount depends on both.
             RaisePropertyChanged(() => SymbolsCount);
+            // Done has already replaced Files; after Back they are unchanged, so a file removed on
+            // the attachment page and still in Files is not deleted from the server.
+            _filesToDelete.RemoveAll(id => Files.Any(f => f.Id == id));
             NavigateBackFromAdditionalPage?.Invoke(this, EventArgs.Empty);
         }
 
@@ -979,7 +982,7 @@ namespace Velbedex.Core.ViewModels
         {
             // Whitespace-only text clears the results without a request. Otherwise the search
             // fetches the first 50 matches. A null result keeps the previous list, and errors are
-            // only logged.
+            // only logged. Results of a text that has changed meanwhile are dropped.
             if (string.IsNullOrWhiteSpace(_searchText))
             {
                 FoundQuestions = new List<QuestionLocalModel>();
@@ -988,8 +991,9 @@ namespace Velbedex.Core.ViewModels
 
             try
             {
-                var questions = await _questionManager.SearchQuestionsAsync(_searchText, 0, 50);
-                if (questions != null)
+                var query = _searchText;
+                var questions = await _questionManager.SearchQuestionsAsync(query, 0, 50);
+                if (questions != null && query == _searchText)
                 {
                     FoundQuestions = new List<QuestionLocalModel>(questions);
                 }
@@ -1072,6 +1076,7 @@ namespace Velbedex.Core.ViewModels
             SearchText = string.Empty;
             Files.Clear();
             Tags.Clear();
+            _filesToDelete.Clear();
         }
 
         private async void AskQuestionViewModel_MentioningTextChanged(object sender, string e)
@@ -1079,11 +1084,15 @@ namespace Velbedex.Core.ViewModels
             try
             {
                 var users = await _userManager.GetUserListAsync(e);
-                // An empty or null result keeps the previous suggestion list. Errors are
-                // swallowed.
+                // An empty or null result empties the suggestion list, so no user of an earlier
+                // text stays selectable. Errors are swallowed.
                 if (users != null && users.Count() > 0)
                 {
                     MentionedUsers = new MvxObservableCollection<UserModel>(users);
+                }
+                else
+                {
+                    MentionedUsers = new MvxObservableCollection<UserModel>();
                 }
             }
             catch (Exception ex)

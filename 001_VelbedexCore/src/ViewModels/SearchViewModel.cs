@@ -300,7 +300,7 @@ namespace Velbedex.Core.ViewModels
                 RaisePropertyChanged(() => ClearSearchFieldButtonVisible);
                 // While editing an existing question the title change is not used as a search
                 // query. SearchQuestions is started without being awaited, so results arrive
-                // later, and an older query can finish after a newer one.
+                // later; those of an older query that finishes after a newer one are dropped.
                 if (IsEditingQuestion == false)
                 {
                     SearchQuestions();
@@ -504,11 +504,13 @@ namespace Velbedex.Core.ViewModels
             try
             {
                 // Only the first page of at most 50 matches is requested.
-                var result = await _questionManager.SearchQuestionsAsync(_searchText, 0, 50);
+                var query = _searchText;
+                var result = await _questionManager.SearchQuestionsAsync(query, 0, 50);
 
-                // A null result leaves the previous results on screen. Exceptions are logged and
-                // swallowed so that typing never surfaces an error.
-                if (result != null)
+                // A null result leaves the previous results on screen, and so do the results of a
+                // text that has changed meanwhile. Exceptions are logged and swallowed so that
+                // typing never surfaces an error.
+                if (result != null && query == _searchText)
                 {
                     FoundQuestions = result.ToList();
                 }
@@ -797,6 +799,7 @@ namespace Velbedex.Core.ViewModels
             SearchText = String.Empty;
             this.Files.Clear();
             this.Tags.Clear();
+            this._filesToDelete.Clear();
         }
 
         /// <summary>
@@ -1105,7 +1108,7 @@ namespace Velbedex.Core.ViewModels
         private void EditAttachments()
 		{
 			// Editing works on a copy, so a cancel leaves Files as it was. Removals of uploaded
-			// files are still queued in _filesToDelete even if the edit is cancelled.
+			// files queued in _filesToDelete are dropped again when the edit is cancelled.
 			EditFilesList = new MvxObservableCollection<Velbedex.Core.Models.FileDataModel>(Files);
 			IsEditingAttachments = true;
 			ToAttachmentEditMode?.Invoke(this, EventArgs.Empty);
@@ -1340,6 +1343,9 @@ namespace Velbedex.Core.ViewModels
         /// </summary>
 		private void CloseEditAttachments()
 		{
+			// After a cancel Files is unchanged, so a removed file still in Files is not deleted
+			// from the server.
+			this._filesToDelete.RemoveAll(id => this.Files.Any(f => f.Id == id));
 			IsEditingAttachments = false;
 			OpenAddMenu?.Invoke(this, EventArgs.Empty);
             this._isAddMenuOpened = true;
@@ -1576,10 +1582,15 @@ namespace Velbedex.Core.ViewModels
 			try
 			{
                 var users = await this._userManager.GetUserListAsync(e);
-                // An empty result keeps the old suggestion list rather than clearing it.
+                // An empty result clears the suggestion list, so no user of an earlier text stays
+                // selectable.
                 if (users != null && users.Count() > 0)
                 {
                     this.MentionedUsers = new MvxObservableCollection<UserModel>(users);
+                }
+                else
+                {
+                    this.MentionedUsers = new MvxObservableCollection<UserModel>();
                 }
 			}
 			catch (Exception ex)
@@ -1696,7 +1707,7 @@ namespace Velbedex.Core.ViewModels
                 // Null tag relations give an empty tag set, which shows the insufficient-tags
                 // message.
                 this.Tags = new ObservableCollection<Tag>(_question.TagRelations?.Select(v => new Tag { FullText = v.Tag }) ?? Enumerable.Empty<Tag>());
-                this.DescriptionText = this._question.Description;
+                this.DescriptionText = this._question.Description ?? string.Empty;
                 if (this._question.Attachments != null)
                 {
                     foreach (var attachment in this._question.Attachments)
