@@ -36,7 +36,8 @@ namespace Velbedex.Core.Helpers
 
         public Timer(TimeSpan interval, Action tick, bool runOnce = false)
         {
-            // A zero interval is refused here too, since Start would then spin without delay.
+            // A zero interval is refused, as the Interval setter ignores one, since Start would
+            // then spin without delay.
             if (interval == TimeSpan.Zero)
             {
                 throw new ArgumentOutOfRangeException(nameof(interval));
