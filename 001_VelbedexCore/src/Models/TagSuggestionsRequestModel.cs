@@ -25,7 +25,7 @@ namespace Velbedex.Core.Models
         /// </summary>
         [JsonProperty("limit")]
         public int Limit => ExcludedTags != null
-                    ? 10 - ExcludedTags.Count() // exclude already used tags
-                    : 10;
+                    ? Helpers.Constants.MaxTagsCount - ExcludedTags.Count() // exclude already used tags
+                    : Helpers.Constants.MaxTagsCount;
     }
 }

@@ -6,6 +6,7 @@ using Velbedex.Core.Contracts.Managers;
 using Velbedex.Core.Contracts.Services;
 using Velbedex.Core.Contracts.ViewModels;
 using Velbedex.Core.Enums;
+using Velbedex.Core.Helpers;
 using Velbedex.Core.Managers.General;
 using Velbedex.Core.Models;
 using Velbedex.Core.Models.LocalModels;
@@ -79,9 +80,9 @@ namespace Velbedex.Core.ViewModels
         private MvxObservableCollection<FileDataModel> _editFilesList;
         private List<int> _filesToDelete;
 
-        private System.Collections.Generic.IEnumerable<string> _tagsSuggestionList;
+        private IEnumerable<string> _tagsSuggestionList;
 
-        private System.Collections.ObjectModel.ObservableCollection<Velbedex.Core.Models.LocalModels.Tag> _tags;
+        private ObservableCollection<Tag> _tags;
         private MvxObservableCollection<Tag> _editTagsList;
 
         private string _tag;
@@ -177,7 +178,7 @@ namespace Velbedex.Core.ViewModels
                 if (IsEditingTags)
                 {
                     // The limit of 10 matches IsAddTagEnabled. Example: "3 / 10".
-                    return $"{EditTagsList?.Count} / 10";
+                    return $"{EditTagsList?.Count} / {Constants.MaxTagsCount}";
                 }
                 return string.Empty;
             }
@@ -190,7 +191,7 @@ namespace Velbedex.Core.ViewModels
                 // Checks in this order: a title under 10 characters shows the title notice, then
                 // no tags shows the tags alert, otherwise the counter, for example "37 / 150". The
                 // threshold of 10 matches CanPostQuestion.
-                if (string.IsNullOrEmpty(SearchText) || SearchText.Length < 10)
+                if (string.IsNullOrEmpty(SearchText) || SearchText.Length < Constants.QuestionMinTitleCount)
                 {
                     return LocalisationManager.GetString("askNewQuestion_title_notificationLabel");
                 }
@@ -305,7 +306,7 @@ namespace Velbedex.Core.ViewModels
             {
                 // If EditTagsList is null, the lifted comparison null < 10 is false, so adding is
                 // disabled.
-                return EditTagsList?.Count < 10;
+                return EditTagsList?.Count < Constants.MaxTagsCount;
             }
         }
 
@@ -392,7 +393,7 @@ namespace Velbedex.Core.ViewModels
             }
         }
 
-        public System.Collections.Generic.IEnumerable<string> TagsSuggestionList
+        public IEnumerable<string> TagsSuggestionList
         {
             get
             {
@@ -432,7 +433,7 @@ namespace Velbedex.Core.ViewModels
             }
         }
 
-        public System.Collections.ObjectModel.ObservableCollection<Velbedex.Core.Models.LocalModels.Tag> Tags
+        public ObservableCollection<Tag> Tags
         {
             get
             {
@@ -457,7 +458,7 @@ namespace Velbedex.Core.ViewModels
             // 26214400 bytes is 25 × 1024 × 1024. A file counts as a duplicate when both its size
             // and its name match one already in the list. This method requires EditFilesList,
             // which EditAttachmentsCommand creates.
-            if (model.DataLength > 26214400L)
+            if (model.DataLength > Constants.MAX_FILE_SIZE)
             {
                 ShowDelayedMessage("File is too large!");
                 return;
@@ -480,7 +481,7 @@ namespace Velbedex.Core.ViewModels
         /// </summary>
         public void SetPickedFile(string name, string filePath, System.IO.Stream stream)
         {
-            if (stream.Length > 26214400L)
+            if (stream.Length > Constants.MAX_FILE_SIZE)
             {
                 ShowDelayedMessage("File is too large!");
                 return;
@@ -543,7 +544,7 @@ namespace Velbedex.Core.ViewModels
             {
                 // Posting needs a title of at least 10 characters and at least one tag. Null text
                 // or tags count as false.
-                return (SearchText?.Length >= 10) && (Tags?.Count >= 1);
+                return (SearchText?.Length >= Constants.QuestionMinTitleCount) && (Tags?.Count >= 1);
             }
         }
 
@@ -847,7 +848,7 @@ namespace Velbedex.Core.ViewModels
                             filesize = stream.Length;
                         }
 
-                        if (filesize > 26214400L)
+                        if (filesize > Constants.MAX_FILE_SIZE)
                         {
                             ShowDelayedMessage("File is too large");
                             return;

@@ -56,7 +56,7 @@ namespace Velbedex.Core.ViewModels
 
                 if (webSettings.IsSuccessful)
                 {
-                    settingsManager.QuestionTitleMaxLength = webSettings.Data?.QuestionTitleMaxLength ?? 100;
+                    settingsManager.QuestionTitleMaxLength = webSettings.Data?.QuestionTitleMaxLength ?? Constants.QuestionTitleCount;
                 }
             }
             catch (Exception ex)

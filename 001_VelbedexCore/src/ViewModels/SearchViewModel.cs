@@ -7,6 +7,7 @@ using Velbedex.Core.Contracts.Managers;
 using Velbedex.Core.Contracts.Services;
 using Velbedex.Core.Contracts.ViewModels;
 using Velbedex.Core.Enums;
+using Velbedex.Core.Helpers;
 using Velbedex.Core.Managers.General;
 using Velbedex.Core.Models;
 using Velbedex.Core.Models.LocalModels;
@@ -47,7 +48,7 @@ namespace Velbedex.Core.ViewModels
         private IMvxCommand _postQuestionCommand;
         private bool _isInAddMode;
         private ObservableCollection<Tag> _tags;
-        private ObservableCollection<Velbedex.Core.Models.FileDataModel> _files;
+        private ObservableCollection<FileDataModel> _files;
         private bool _isEditingTags;
         private bool _maxCountOfTagsAdded;
         private bool _lessThenMinTagsAdded;
@@ -62,7 +63,7 @@ namespace Velbedex.Core.ViewModels
         /// Null until EditAttachments runs. UploadCommand and SetPickedFile add to it directly, so
         /// they expect attachment editing to be open.
         /// </summary>
-        private MvxObservableCollection<Velbedex.Core.Models.FileDataModel> _editFilesList;
+        private MvxObservableCollection<FileDataModel> _editFilesList;
         private bool _isEditingAttachments;
         private bool _isAddMenuOpened;
         private bool _isEditingDesctiption;
@@ -107,7 +108,7 @@ namespace Velbedex.Core.ViewModels
             // Starts as an empty collection so HasTags, CanPostQuestion and GetTags can read Tags
             // without a null check.
             _tags = new MvxObservableCollection<Tag>();
-            Files = new ObservableCollection<Velbedex.Core.Models.FileDataModel>();
+            Files = new ObservableCollection<FileDataModel>();
             // Always true in the constructor because the field has no initializer. It only
             // guarantees the list exists before any RemoveFile call.
             if (_filesToDelete == null)
@@ -230,7 +231,7 @@ namespace Velbedex.Core.ViewModels
                 {
                     // Shows the edit list size against the fixed cap of 10 tags, which matches the
                     // check in _tags_CollectionChanged. For example, 3 tags shows "3 / 10".
-                    return string.Format("{0} / {1}", EditTagsList.Count, 10);
+                    return string.Format("{0} / {1}", EditTagsList.Count, Constants.MaxTagsCount);
                 }
 
                 if (IsInAddMode)
@@ -239,7 +240,7 @@ namespace Velbedex.Core.ViewModels
                     // configured maximum. For example, 12 characters with a maximum of 150 shows
                     // "12 / 150". Below 10 characters the localized notice is shown. The same
                     // 10-character floor gates AddButtonEnabled, CanPostQuestion and NextAction.
-                    if (SearchText.Length >= 10)
+                    if (SearchText.Length >= Constants.QuestionMinTitleCount)
                     {
                         return string.Format("{0} / {1}", SearchText.Length, QuestionTitleMaxLength);
                     }
@@ -442,7 +443,7 @@ namespace Velbedex.Core.ViewModels
         {
             get
             {
-                if (IsInAddMode && SearchText.Length < 10)
+                if (IsInAddMode && SearchText.Length < Constants.QuestionMinTitleCount)
                 {
                     return false;
                 }
@@ -485,7 +486,7 @@ namespace Velbedex.Core.ViewModels
             {
                 // Posting needs at least one committed tag and a title of at least 10 characters.
                 // A null Tags makes the lifted comparison false.
-                return Tags?.Count >= 1 && this.SearchText.Length >= 10;
+                return Tags?.Count >= 1 && this.SearchText.Length >= Constants.QuestionMinTitleCount;
             }
         }
 
@@ -858,7 +859,7 @@ namespace Velbedex.Core.ViewModels
 		{
             // Files larger than 25 MB, which is 26,214,400 bytes, are refused. The same limit
             // applies in UploadCommand.
-            if (model.DataLength > 1024 * 1024 * 25)
+            if (model.DataLength > Constants.MAX_FILE_SIZE)
             {
                 _userDialogs.Alert("File is too large!");
                 return;
@@ -875,7 +876,7 @@ namespace Velbedex.Core.ViewModels
 		/// Gets or sets the files.
 		/// </summary>
 		/// <value>The files.</value>
-		public ObservableCollection<Velbedex.Core.Models.FileDataModel> Files
+		public ObservableCollection<FileDataModel> Files
 		{
 			get
 			{
@@ -952,7 +953,7 @@ namespace Velbedex.Core.ViewModels
         /// Gets or sets the edit files list.
         /// </summary>
         /// <value>The edit files list.</value>
-        public MvxObservableCollection<Velbedex.Core.Models.FileDataModel> EditFilesList
+        public MvxObservableCollection<FileDataModel> EditFilesList
 		{
 			get
 			{
@@ -1061,7 +1062,7 @@ namespace Velbedex.Core.ViewModels
                     fileSize = stream.Length;
                 }
 
-                if (fileSize > 1024 * 1024 * 25)
+                if (fileSize > Constants.MAX_FILE_SIZE)
                 {
                     _userDialogs.Alert("File is too large");
                     return;
@@ -1109,7 +1110,7 @@ namespace Velbedex.Core.ViewModels
 		{
 			// Editing works on a copy, so a cancel leaves Files as it was. Removals of uploaded
 			// files queued in _filesToDelete are dropped again when the edit is cancelled.
-			EditFilesList = new MvxObservableCollection<Velbedex.Core.Models.FileDataModel>(Files);
+			EditFilesList = new MvxObservableCollection<FileDataModel>(Files);
 			IsEditingAttachments = true;
 			ToAttachmentEditMode?.Invoke(this, EventArgs.Empty);
         }
@@ -1124,7 +1125,7 @@ namespace Velbedex.Core.ViewModels
         /// Gets the remove file command.
         /// </summary>
         /// <value>The remove file command.</value>
-        public ICommand RemoveFileCommand => new MvxCommand<Velbedex.Core.Models.FileDataModel>(this.RemoveFile);
+        public ICommand RemoveFileCommand => new MvxCommand<FileDataModel>(this.RemoveFile);
 
 		/// <summary>
 		/// Removes the tag.
@@ -1269,7 +1270,7 @@ namespace Velbedex.Core.ViewModels
             // An empty list flags the minimum. The maximum flag is set only at exactly 10 tags, so
             // a count above 10 does not set it.
             LessThenMinTagsAdded = EditTagsList.Count < 1;
-            MaxCountOfTagsAdded = EditTagsList.Count == 10;
+            MaxCountOfTagsAdded = EditTagsList.Count == Constants.MaxTagsCount;
             RaisePropertyChanged(() => AddButtonEnabled);
         }
 
@@ -1304,7 +1305,7 @@ namespace Velbedex.Core.ViewModels
 
 			// GetTags is not awaited, so the Tags.Any check below sees the tags from before the
 			// server suggestions arrive.
-			if (IsInAddMode && SearchText.Length >= 10)
+			if (IsInAddMode && SearchText.Length >= Constants.QuestionMinTitleCount)
 			{
 				GetTags();
 
@@ -1334,7 +1335,7 @@ namespace Velbedex.Core.ViewModels
 		/// <returns>The editing attachments.</returns>
 		private void FinishEditingAttachments()
 		{
-			Files = new ObservableCollection<Velbedex.Core.Models.FileDataModel>(EditFilesList);
+			Files = new ObservableCollection<FileDataModel>(EditFilesList);
 			CloseEditAttachments();
         }
 
@@ -1414,17 +1415,17 @@ namespace Velbedex.Core.ViewModels
                 // Matches any opening or closing tag. What is left after removing tags decides
                 // whether the description has any text beyond markup.
                 string regex = "<\\s*([^ >]+)[^>]*>";
-                // True when text remains after stripping tags, despite the name. For example,
+                // True when text remains after stripping tags. For example,
                 // "<p>Hi</p>" leaves "Hi", so the value is true, while "<img src=x>" leaves
                 // nothing, so the value is false.
-                bool placeholderContainsOnlyHtml = !string.IsNullOrEmpty(Regex.Replace(_descriptionText, regex, string.Empty));
+                bool hasTextWithoutImagesOrVideo = !string.IsNullOrEmpty(Regex.Replace(_descriptionText, regex, string.Empty));
 
                 // An img or video span combined with remaining text gives MediaAndText, and
                 // media alone gives Media. Without media, remaining text gives Text, otherwise
                 // None. Empty text therefore maps to None.
                 DescriptionContentType = DescriptionText.Contains("<img") || DescriptionText.Contains("<span class=\"fr-video") ?
-                    placeholderContainsOnlyHtml ? HtmlContentType.MediaAndText : HtmlContentType.Media :
-                         placeholderContainsOnlyHtml ? HtmlContentType.Text : HtmlContentType.None;
+                    hasTextWithoutImagesOrVideo ? HtmlContentType.MediaAndText : HtmlContentType.Media :
+                         hasTextWithoutImagesOrVideo ? HtmlContentType.Text : HtmlContentType.None;
 
                 this.RaisePropertyChanged(() => this.EmptyDescription);
                 this.RaisePropertyChanged(() => this.DescriptionPlaceholder);
