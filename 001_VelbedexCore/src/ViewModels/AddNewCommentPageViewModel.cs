@@ -25,9 +25,9 @@ namespace Velbedex.Core.ViewModels
 		public IMvxCommand _submitCommand;
 		private readonly IUsersManager _userManager;
 
-		public AddNewCommentPageViewModel(ICommentManager solutionsManager, IUserDialogs userDialogs, ILoggerService logger, IUsersManager userManager)
+		public AddNewCommentPageViewModel(ICommentManager commentsManager, IUserDialogs userDialogs, ILoggerService logger, IUsersManager userManager)
 		{
-			_commentsManager = solutionsManager;
+			_commentsManager = commentsManager;
 		    _userDialogs = userDialogs;
 		    _logger = logger;
 			_userManager = userManager;
@@ -115,7 +115,7 @@ namespace Velbedex.Core.ViewModels
 					// Subscribes the search handler only when nothing is attached, to avoid
 					// duplicate searches per keystroke.
 					if (MentioningTextChanged == null || !MentioningTextChanged.GetInvocationList().Any())
-						MentioningTextChanged += QuestionViewModel_MentioningTextChanged;
+						MentioningTextChanged += AddNewCommentPageViewModel_MentioningTextChanged;
 
 					// Runs a search with the current text as soon as mentioning begins.
 					if (MentioningTextChanged != null)
@@ -125,12 +125,12 @@ namespace Velbedex.Core.ViewModels
 				{
 					// Unsubscribing when mentioning ends stops MentioningText changes from
 					// querying users.
-					MentioningTextChanged -= QuestionViewModel_MentioningTextChanged;
+					MentioningTextChanged -= AddNewCommentPageViewModel_MentioningTextChanged;
 				}
 			}
 		}
 
-		private async void QuestionViewModel_MentioningTextChanged(object sender, string e)
+		private async void AddNewCommentPageViewModel_MentioningTextChanged(object sender, string e)
 		{
 			try
 			{

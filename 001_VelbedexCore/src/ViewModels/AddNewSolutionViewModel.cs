@@ -1,6 +1,7 @@
 using Plugin.FilePicker;
 using Plugin.FilePicker.Abstractions;
 using Velbedex.Core.Converters;
+using Velbedex.Core.Helpers;
 using Velbedex.Core.Models;
 using Velbedex.Core.Managers.General;
 using Acr.UserDialogs;
@@ -156,9 +157,9 @@ namespace Velbedex.Core.ViewModels
                         {
                             filesize = stream.Length;
                         }
-                        // 26214400 bytes is 25 × 1024 × 1024, the 25 MB attachment limit. The same
-                        // number is checked in both SetPickedFile overloads.
-                        if (filesize > 26214400)
+                        // MAX_FILE_SIZE is the 25 MB attachment limit. The same limit is checked in
+                        // both SetPickedFile overloads.
+                        if (filesize > Constants.MAX_FILE_SIZE)
                         {
                             FileErrorMessage = "File is too large";
                             return;
@@ -211,7 +212,7 @@ namespace Velbedex.Core.ViewModels
 
         public void SetPickedFile(FileDataModel model)
         {
-            if (model.DataLength > 26214400)
+            if (model.DataLength > Constants.MAX_FILE_SIZE)
             {
                 ShowDelayedMessage("File is too large!");
                 return;
@@ -231,7 +232,7 @@ namespace Velbedex.Core.ViewModels
 
         public void SetPickedFile(string name, string filePath, Stream stream)
         {
-            if (stream.Length > 26214400)
+            if (stream.Length > Constants.MAX_FILE_SIZE)
             {
                 ShowDelayedMessage("File is too large!");
                 return;
@@ -286,17 +287,17 @@ namespace Velbedex.Core.ViewModels
                     // text to fetch suggestions straight away.
                     if (MentioningTextChanged == null || MentioningTextChanged.GetInvocationList().Any() == false)
                     {
-                        MentioningTextChanged += QuestionViewModel_MentioningTextChanged;
+                        MentioningTextChanged += AddNewSolutionViewModel_MentioningTextChanged;
                     }
                     MentioningTextChanged?.Invoke(this, MentioningText);
                 }
                 else
                 {
-                    MentioningTextChanged -= QuestionViewModel_MentioningTextChanged;
+                    MentioningTextChanged -= AddNewSolutionViewModel_MentioningTextChanged;
                 }
             }
         }
-        private async void QuestionViewModel_MentioningTextChanged(object sender, string e)
+        private async void AddNewSolutionViewModel_MentioningTextChanged(object sender, string e)
         {
             try {
                 var users = await _userManager.GetUserListAsync(e);

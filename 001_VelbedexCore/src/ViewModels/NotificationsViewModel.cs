@@ -88,13 +88,11 @@ namespace Velbedex.Core.ViewModels
                     // setter has the question and the target's local id before it goes on.
                     Task.Run(async () =>
                     {
-                        var q = await Mvx.Resolve<SyncManager>()
+                        question = await Mvx.Resolve<SyncManager>()
                             .GetQuestionCompleteAsync(_selectedNotification.QuestionId.GetValueOrDefault());
-                        question = q;
-                        var id = await Mvx.Resolve<SyncManager>()
+                        targetLocalId = await Mvx.Resolve<SyncManager>()
                             .GetLocalId(_selectedNotification.TargetId.GetValueOrDefault(),
                                 _selectedNotification.TargetType);
-                        targetLocalId = id;
                     }).Wait();
 
                     // If no question is found, this returns before the reset at the end, so

@@ -762,8 +762,8 @@ namespace Velbedex.Core.ViewModels
                                 // The server returns the new follow state, and that value is used
                                 // instead of flipping the local flag, so the UI stays in step with
                                 // the server.
-                                var isSuccessful = await _questionManager.ToggleFollowStatusAsync(_questionId);
-                                IsFollowing = isSuccessful.IsFollowing;
+                                var followStatus = await _questionManager.ToggleFollowStatusAsync(_questionId);
+                                IsFollowing = followStatus.IsFollowing;
                             }
                             catch (Exception exception)
                             {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using Acr.UserDialogs;
 using MvvmCross.Core.ViewModels;
 using Plugin.FilePicker;
@@ -96,24 +97,24 @@ namespace Velbedex.Core.ViewModels
                     var response = await _service.RecommendExpertForQuestion(_questionId, new RecommendExpertApiModel { Recipient = SelectedUser.Id });
                     // 403 is read as "already recommended"; every other non-200 code gets the
                     // generic failure text.
-                    if ((int)response.StatusCode == 200)
+                    if (response.StatusCode == HttpStatusCode.OK)
                     {
                         BackParameter = LocalisationManager.GetString("recommendExpert_successfulSnackbar");
                     }
-                    else if ((int)response.StatusCode == 403)
+                    else if (response.StatusCode == HttpStatusCode.Forbidden)
                     {
                         BackParameter = LocalisationManager.GetString("recommendExpert_alreadyRecommendedSnackbar");
                     }
                     else
                     {
-                        BackParameter = BackParameter = LocalisationManager.GetString("recommendExpert_unsuccessfulSnackbar");
+                        BackParameter = LocalisationManager.GetString("recommendExpert_unsuccessfulSnackbar");
                     }
                     Close(this);
                 }
                 catch (Exception ex)
                 {
                     _logger.LogException(ex);
-                    BackParameter = BackParameter = LocalisationManager.GetString("recommendExpert_unsuccessfulSnackbar");
+                    BackParameter = LocalisationManager.GetString("recommendExpert_unsuccessfulSnackbar");
                     Close(this);
                 }
             });
@@ -130,7 +131,7 @@ namespace Velbedex.Core.ViewModels
                     // run the search twice per keystroke.
                     if (UserNameTextChanged == null || !UserNameTextChanged.GetInvocationList().Any())
                     {
-                        UserNameTextChanged += QuestionViewModel_UserNameTextChanged;
+                        UserNameTextChanged += RecommendExpertViewModel_UserNameTextChanged;
                     }
                     // Runs the search at once with the current text instead of waiting for the
                     // next keystroke.
@@ -139,7 +140,7 @@ namespace Velbedex.Core.ViewModels
                 else
                 {
                     // Unsubscribing stops searches after a user is chosen.
-                    UserNameTextChanged -= QuestionViewModel_UserNameTextChanged;
+                    UserNameTextChanged -= RecommendExpertViewModel_UserNameTextChanged;
                 }
             }
         }
@@ -150,7 +151,7 @@ namespace Velbedex.Core.ViewModels
 
         public object BackParameter { get; set; }
 
-        private async void QuestionViewModel_UserNameTextChanged(object sender, string e)
+        private async void RecommendExpertViewModel_UserNameTextChanged(object sender, string e)
         {
             try
             {

@@ -146,7 +146,7 @@ namespace Velbedex.Core.ViewModels
                     // search handler twice.
                     if (UserNameTextChanged == null || !UserNameTextChanged.GetInvocationList().Any())
                     {
-                        UserNameTextChanged += QuestionViewModel_UserNameTextChanged;
+                        UserNameTextChanged += ShareViewModel_UserNameTextChanged;
                     }
 
                     // Runs a search right away for the current text rather than waiting for the
@@ -155,7 +155,7 @@ namespace Velbedex.Core.ViewModels
                 }
                 else
                 {
-                    UserNameTextChanged -= QuestionViewModel_UserNameTextChanged;
+                    UserNameTextChanged -= ShareViewModel_UserNameTextChanged;
                 }
             }
         }
@@ -169,7 +169,7 @@ namespace Velbedex.Core.ViewModels
         /// <summary>
         /// async void event handler: exceptions are caught here because nothing awaits it.
         /// </summary>
-        private async void QuestionViewModel_UserNameTextChanged(object sender, string e)
+        private async void ShareViewModel_UserNameTextChanged(object sender, string e)
         {
             try
             {

@@ -648,8 +648,7 @@ namespace Velbedex.Core.ViewModels
 
 			try
 			{
-				var user = await _userManager.GetUserInfoAsync();
-				_currentUser = user;
+				_currentUser = await _userManager.GetUserInfoAsync();
 				// If the user lookup fails, _currentUser stays null, and LoadComments then counts
 				// every comment with an author as another user's.
 				IsMine = _currentUser.Id == parameter.CreatorId;
@@ -707,8 +706,7 @@ namespace Velbedex.Core.ViewModels
 
 			try
 			{
-				var rating = await _solutionsManager.GetSolutionRatesAsync(_id);
-				Rates = rating;
+				Rates = await _solutionsManager.GetSolutionRatesAsync(_id);
 			}
 			catch (Exception e)
 			{
@@ -719,8 +717,7 @@ namespace Velbedex.Core.ViewModels
 			RaisePropertyChanged(() => CurrentUserImage);
 			// Deep link to a comment: opens the comments tab, then asks the view to focus the
 			// comment's index if it is present.
-			bool navigateToSolutionComment = parameter.NavigateToSolutionComment;
-			if (navigateToSolutionComment)
+			if (parameter.NavigateToSolutionComment)
 			{
 				SelectedTabIndex = 1;
 				var comment = Comments.FirstOrDefault(c => c.LocalId == parameter.CommentId);
@@ -754,19 +751,19 @@ namespace Velbedex.Core.ViewModels
 			{
 				//checks to know a comment is created/updated by current user or not
 
-				bool hasUser = false;
+				bool isOwnComment = false;
 				// A comment with no user counts as the current user's own when this answer is
 				// theirs, so it is never marked.
 				if (comment.User == null && IsMine)
 				{
-					hasUser = true;
+					isOwnComment = true;
 				}
 				else if (comment.User?.Id == _currentUser?.Id)
 				{
-					hasUser = true;
+					isOwnComment = true;
 				}
 
-				if (!hasUser)
+				if (!isOwnComment)
 				{
 					if (LastSeenUtc < comment.CreatedUtc)
 					{
@@ -822,8 +819,7 @@ namespace Velbedex.Core.ViewModels
 
 			try
 			{
-				var rating = await _solutionsManager.GetSolutionRatesAsync(_id);
-				Rates = rating;
+				Rates = await _solutionsManager.GetSolutionRatesAsync(_id);
 			}
 			catch (Exception e)
 			{
