@@ -383,25 +383,25 @@ namespace Velbedex.Core.Helpers
         }
 
         /// <summary>
-        /// Despite its name, oldSolution is the comment record that is updated in place. User goes
-        /// to UserUrl, as for solutions.
+        /// oldComment is the comment record that is updated in place. User goes to UserUrl, as for
+        /// solutions.
         /// </summary>
-        internal static CommentLocalModel ToLocalCreateCommentResponseModel(this CreateCommentResponseApiModel comment, CommentLocalModel oldSolution = null)
+        internal static CommentLocalModel ToLocalCreateCommentResponseModel(this CreateCommentResponseApiModel comment, CommentLocalModel oldComment = null)
         {
             if (comment == null)
             {
                 return null;
             }
 
-            if (oldSolution != null)
+            if (oldComment != null)
             {
-                oldSolution.RemoteId = comment.Id;
-                oldSolution.CreatedUtc = comment.CreatedUtc;
-                oldSolution.Description = comment.Description;
-                oldSolution.UpdatedUtc = comment.UpdatedUtc;
-                oldSolution.UserUrl = comment.User;
-                oldSolution.ContentUpdated = comment.ContentUpdated;
-                return oldSolution;
+                oldComment.RemoteId = comment.Id;
+                oldComment.CreatedUtc = comment.CreatedUtc;
+                oldComment.Description = comment.Description;
+                oldComment.UpdatedUtc = comment.UpdatedUtc;
+                oldComment.UserUrl = comment.User;
+                oldComment.ContentUpdated = comment.ContentUpdated;
+                return oldComment;
             }
             else
             {

@@ -218,7 +218,7 @@ namespace Velbedex.Core.Repositories
 			{
 				await Connection.QueryAsync<CommentsStorageModel>($"delete from {typeof(CommentsStorageModel).Name} where LocalId = ?", commentId);
 
-				var commentStorageModels = new CommentsStorageModel
+				var commentStorageModel = new CommentsStorageModel
 				{
 					RemoteId = entity.RemoteId,
 					LocalId = entity.LocalId,
@@ -228,7 +228,7 @@ namespace Velbedex.Core.Repositories
 					JsonContent = entity.JsonContent
 				};
 
-				await Connection.InsertAsync(commentStorageModels);
+				await Connection.InsertAsync(commentStorageModel);
 			}
 		}
 
@@ -245,7 +245,7 @@ namespace Velbedex.Core.Repositories
 				await Connection.QueryAsync<CommentsStorageModel>($"delete from {typeof(CommentsStorageModel).Name} where LocalId = ?", comment.LocalId);
 			}
 
-			var postStorageModels = new CommentsStorageModel
+			var commentStorageModel = new CommentsStorageModel
 			{
 				RemoteId = entity?.RemoteId ?? comment.RemoteId,
 				LocalId = entity?.LocalId ?? comment.LocalId,
@@ -255,7 +255,7 @@ namespace Velbedex.Core.Repositories
 				JsonContent = JsonConvert.SerializeObject(comment)
 			};
 
-			await Connection.InsertAsync(postStorageModels);
+			await Connection.InsertAsync(commentStorageModel);
 		}
 
 		public async Task<CommentLocalModel> GetCommentAsunc(string commentId)

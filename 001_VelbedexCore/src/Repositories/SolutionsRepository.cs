@@ -21,66 +21,66 @@ namespace Velbedex.Core.Repositories {
       var results = new List<SolutionLocalModel>();
       // Rows marked Deleted are hidden from the list, but they stay in the table until the delete
       // has been synced.
-      var questions = await Connection.Table<SolutionsStorageModel>().Where(c => c.QuestionId == questionId && (int) c.SyncStatus != (int) SyncStatusEnum.Deleted).ToListAsync();
-      if (questions == null) {
+      var storageSolutions = await Connection.Table<SolutionsStorageModel>().Where(c => c.QuestionId == questionId && (int) c.SyncStatus != (int) SyncStatusEnum.Deleted).ToListAsync();
+      if (storageSolutions == null) {
         return results;
       }
-      foreach (var question in questions) {
-        var jsonToUnserialise = question.JsonContent;
-        var unserialisedQuestion = JsonConvert.DeserializeObject<SolutionLocalModel>(jsonToUnserialise);
+      foreach (var storageSolution in storageSolutions) {
+        var jsonToUnserialise = storageSolution.JsonContent;
+        var unserialisedSolution = JsonConvert.DeserializeObject<SolutionLocalModel>(jsonToUnserialise);
         // LocalId and RemoteId come from the row columns, not the JSON. The columns can be newer
         // than the serialized copy.
-        unserialisedQuestion.LocalId = question.LocalId;
-        unserialisedQuestion.RemoteId = question.RemoteId;
+        unserialisedSolution.LocalId = storageSolution.LocalId;
+        unserialisedSolution.RemoteId = storageSolution.RemoteId;
         // Comments are looked up by the answer's LocalId, so that id must be set on the model
         // before it is returned.
-        unserialisedQuestion.Comments = await commentsRepository.GetAllCommentsAsunc(question.LocalId);
-        results.Add(unserialisedQuestion);
+        unserialisedSolution.Comments = await commentsRepository.GetAllCommentsAsunc(storageSolution.LocalId);
+        results.Add(unserialisedSolution);
       }
       return results;
     }
 
     public async Task<IEnumerable<SolutionLocalModel>> GetDeletedSolutionsAsunc() {
       var results = new List<SolutionLocalModel>();
-      var questions = await Connection.Table<SolutionsStorageModel>().Where(q => (int) q.SyncStatus == (int) SyncStatusEnum.Deleted).ToListAsync();
-      if (questions == null)
+      var storageSolutions = await Connection.Table<SolutionsStorageModel>().Where(q => (int) q.SyncStatus == (int) SyncStatusEnum.Deleted).ToListAsync();
+      if (storageSolutions == null)
         return results;
-      foreach (var question in questions) {
-        var jsonToUnserialise = question.JsonContent;
-        var unserialisedQuestion = JsonConvert.DeserializeObject<SolutionLocalModel>(jsonToUnserialise);
-        unserialisedQuestion.LocalId = question.LocalId;
-        unserialisedQuestion.RemoteId = question.RemoteId;
-        results.Add(unserialisedQuestion);
+      foreach (var storageSolution in storageSolutions) {
+        var jsonToUnserialise = storageSolution.JsonContent;
+        var unserialisedSolution = JsonConvert.DeserializeObject<SolutionLocalModel>(jsonToUnserialise);
+        unserialisedSolution.LocalId = storageSolution.LocalId;
+        unserialisedSolution.RemoteId = storageSolution.RemoteId;
+        results.Add(unserialisedSolution);
       }
       return results;
     }
 
     public async Task<IEnumerable<SolutionLocalModel>> GetNewSolutionsAsunc() {
       var results = new List<SolutionLocalModel>();
-      var questions = await Connection.Table<SolutionsStorageModel>().Where(q => (int) q.SyncStatus == (int) SyncStatusEnum.New).ToListAsync();
-      if (questions == null)
+      var storageSolutions = await Connection.Table<SolutionsStorageModel>().Where(q => (int) q.SyncStatus == (int) SyncStatusEnum.New).ToListAsync();
+      if (storageSolutions == null)
         return results;
-      foreach (var question in questions) {
-        var jsonToUnserialise = question.JsonContent;
-        var unserialisedQuestion = JsonConvert.DeserializeObject<SolutionLocalModel>(jsonToUnserialise);
-        unserialisedQuestion.LocalId = question.LocalId;
-        unserialisedQuestion.RemoteId = question.RemoteId;
-        results.Add(unserialisedQuestion);
+      foreach (var storageSolution in storageSolutions) {
+        var jsonToUnserialise = storageSolution.JsonContent;
+        var unserialisedSolution = JsonConvert.DeserializeObject<SolutionLocalModel>(jsonToUnserialise);
+        unserialisedSolution.LocalId = storageSolution.LocalId;
+        unserialisedSolution.RemoteId = storageSolution.RemoteId;
+        results.Add(unserialisedSolution);
       }
       return results;
     }
 
     public async Task<IEnumerable<SolutionLocalModel>> GetUpdatedSolutionsAsunc() {
       var results = new List<SolutionLocalModel>();
-      var questions = await Connection.Table<SolutionsStorageModel>().Where(q => (int) q.SyncStatus == (int) SyncStatusEnum.Updated).ToListAsync();
-      if (questions == null)
+      var storageSolutions = await Connection.Table<SolutionsStorageModel>().Where(q => (int) q.SyncStatus == (int) SyncStatusEnum.Updated).ToListAsync();
+      if (storageSolutions == null)
         return results;
-      foreach (var question in questions) {
-        var jsonToUnserialise = question.JsonContent;
-        var unserialisedQuestion = JsonConvert.DeserializeObject<SolutionLocalModel>(jsonToUnserialise);
-        unserialisedQuestion.LocalId = question.LocalId;
-        unserialisedQuestion.RemoteId = question.RemoteId;
-        results.Add(unserialisedQuestion);
+      foreach (var storageSolution in storageSolutions) {
+        var jsonToUnserialise = storageSolution.JsonContent;
+        var unserialisedSolution = JsonConvert.DeserializeObject<SolutionLocalModel>(jsonToUnserialise);
+        unserialisedSolution.LocalId = storageSolution.LocalId;
+        unserialisedSolution.RemoteId = storageSolution.RemoteId;
+        results.Add(unserialisedSolution);
       }
       return results;
     }
@@ -112,9 +112,9 @@ namespace Velbedex.Core.Repositories {
     public async Task DeleteSolutionsAsunc(string questionId, ICommentsRepository commentsRepository) {
       // Comments of every answer are removed before the answer rows, because the answer LocalIds
       // are needed to find them. The question's answer count is left unchanged here.
-      var solution = await Connection.Table<SolutionsStorageModel>().Where(q => q.QuestionId == questionId).ToListAsync();
-      if (solution != null) {
-        foreach (var s in solution) {
+      var storageSolutions = await Connection.Table<SolutionsStorageModel>().Where(q => q.QuestionId == questionId).ToListAsync();
+      if (storageSolutions != null) {
+        foreach (var s in storageSolutions) {
           await commentsRepository.DeleteCommentsAsunc(s.LocalId);
         }
         await Connection.QueryAsync<SolutionsStorageModel>($"delete from {typeof (SolutionsStorageModel).Name} where QuestionId = ?", questionId);
@@ -129,15 +129,15 @@ namespace Velbedex.Core.Repositories {
 
       foreach (var solution in solutions) {
         if (!string.IsNullOrWhiteSpace(solution.LocalId)) {
-          var dbv = await Connection.Table<SolutionsStorageModel>().Where(q => q.LocalId == solution.LocalId).FirstOrDefaultAsync();
-          if (dbv != null) {
+          var storageSolution = await Connection.Table<SolutionsStorageModel>().Where(q => q.LocalId == solution.LocalId).FirstOrDefaultAsync();
+          if (storageSolution != null) {
             await Connection.QueryAsync<SolutionsStorageModel>($"delete from {typeof (SolutionsStorageModel).Name} where LocalId = ?", solution.LocalId);
           }
         }
         else {
-          var dbv = await Connection.Table<SolutionsStorageModel>().Where(q => q.RemoteId == solution.RemoteId).FirstOrDefaultAsync();
-          if (dbv != null) {
-            solution.LocalId = dbv.LocalId;
+          var storageSolution = await Connection.Table<SolutionsStorageModel>().Where(q => q.RemoteId == solution.RemoteId).FirstOrDefaultAsync();
+          if (storageSolution != null) {
+            solution.LocalId = storageSolution.LocalId;
             // Without a LocalId, the match is on RemoteId and the existing LocalId is reused, so
             // the row keeps its local identity across a refresh from the server.
             await Connection.QueryAsync<SolutionsStorageModel>($"delete from {typeof (SolutionsStorageModel).Name} where RemoteId = {solution.RemoteId}");
@@ -146,7 +146,7 @@ namespace Velbedex.Core.Repositories {
 
         // Every row written here is marked Synchronized, whatever status it had before, and gets a
         // new Guid LocalId when neither the input nor an existing row supplied one.
-        var v = new SolutionsStorageModel {
+        var storageModel = new SolutionsStorageModel {
           RemoteId = solution.RemoteId,
           LocalId = (!string.IsNullOrWhiteSpace(solution.LocalId)) ? solution.LocalId : Guid.NewGuid().ToString(),
           QuestionId = solution.QuestionId,
@@ -154,7 +154,7 @@ namespace Velbedex.Core.Repositories {
           SyncStatus = SyncStatusEnum.Synchronized,
           JsonContent = JsonConvert.SerializeObject(solution)
         };
-        storageModels.Add(v);
+        storageModels.Add(storageModel);
       }
 
       // The inserts are started together and awaited as a group. Deletes of older rows finished
@@ -171,42 +171,42 @@ namespace Velbedex.Core.Repositories {
     /// the stored row.
     /// </summary>
     public async Task UpdateSolutionAsunc(string solutionId, SyncStatusEnum syncStatus) {
-      var dbv = await Connection.Table<SolutionsStorageModel>().Where(q => q.LocalId == solutionId).FirstOrDefaultAsync();
-      if (dbv != null) {
+      var storageSolution = await Connection.Table<SolutionsStorageModel>().Where(q => q.LocalId == solutionId).FirstOrDefaultAsync();
+      if (storageSolution != null) {
         // The row is deleted and inserted again rather than updated, so the new row keeps the same
         // LocalId.
         await Connection.QueryAsync<SolutionsStorageModel>($"delete from {typeof (SolutionsStorageModel).Name} where LocalId = ?", solutionId);
-        var sv = new SolutionsStorageModel {
-          RemoteId = dbv.RemoteId,
-          LocalId = dbv.LocalId,
+        var updatedStorageSolution = new SolutionsStorageModel {
+          RemoteId = storageSolution.RemoteId,
+          LocalId = storageSolution.LocalId,
           LastSyncDateTimeUtc = DateTime.UtcNow,
-          QuestionId = dbv.QuestionId,
+          QuestionId = storageSolution.QuestionId,
           SyncStatus = syncStatus,
-          JsonContent = dbv.JsonContent
+          JsonContent = storageSolution.JsonContent
         };
-        await Connection.InsertAsync(sv);
+        await Connection.InsertAsync(updatedStorageSolution);
       }
     }
 
     public async Task CreateOrUpdateSolutionAsunc(SolutionLocalModel solution, SyncStatusEnum syncStatus, IQuestionsRepository questionsRepository) {
-      var dbsl = await Connection.Table<SolutionsStorageModel>().Where(q => q.LocalId == solution.LocalId).FirstOrDefaultAsync();
-      if (dbsl != null) {
+      var storageSolution = await Connection.Table<SolutionsStorageModel>().Where(q => q.LocalId == solution.LocalId).FirstOrDefaultAsync();
+      if (storageSolution != null) {
         await Connection.QueryAsync<SolutionsStorageModel>($"delete from {typeof (SolutionsStorageModel).Name} where LocalId = ?", solution.LocalId);
       }
-      var sv = new SolutionsStorageModel {
-        RemoteId = dbsl?.RemoteId ?? solution.RemoteId,
-        LocalId = dbsl?.LocalId ?? solution.LocalId,
+      var updatedStorageSolution = new SolutionsStorageModel {
+        RemoteId = storageSolution?.RemoteId ?? solution.RemoteId,
+        LocalId = storageSolution?.LocalId ?? solution.LocalId,
         LastSyncDateTimeUtc = DateTime.UtcNow,
         QuestionId = solution.QuestionId,
         SyncStatus = syncStatus,
         JsonContent = JsonConvert.SerializeObject(solution)
       };
-      await Connection.InsertAsync(sv);
+      await Connection.InsertAsync(updatedStorageSolution);
 
       // The question's count is raised only when no row with this LocalId existed, so a repeated
       // save of the same solution does not count it twice.
-      if (dbsl == null) {
-        var question = await questionsRepository.GetQuestionAsunc(sv.QuestionId);
+      if (storageSolution == null) {
+        var question = await questionsRepository.GetQuestionAsunc(updatedStorageSolution.QuestionId);
         if (question != null) {
           question.SolutionCount++;
           await questionsRepository.CreateOrUpdateQuestionAsunc(question, await questionsRepository.GetSyncStatusAsunc(question.LocalId));
@@ -215,40 +215,40 @@ namespace Velbedex.Core.Repositories {
     }
 
     public async Task<SolutionLocalModel> GetSolutionAsunc(string solutionId) {
-      var qsc = await Connection.Table<SolutionsStorageModel>().Where(q => q.LocalId == solutionId).FirstOrDefaultAsync();
+      var storageSolution = await Connection.Table<SolutionsStorageModel>().Where(q => q.LocalId == solutionId).FirstOrDefaultAsync();
       // There is no null check. An unknown id or a status that does not match leads to a
       // NullReferenceException.
-      var td = JsonConvert.DeserializeObject<SolutionLocalModel>(qsc.JsonContent);
-      td.LocalId = qsc.LocalId;
-      td.RemoteId = qsc.RemoteId;
-      return td;
+      var solution = JsonConvert.DeserializeObject<SolutionLocalModel>(storageSolution.JsonContent);
+      solution.LocalId = storageSolution.LocalId;
+      solution.RemoteId = storageSolution.RemoteId;
+      return solution;
     }
 
     public async Task<SolutionLocalModel> GetSolutionAsunc(string solutionId, SyncStatusEnum syncStatus) {
-      var qsc = await Connection.Table<SolutionsStorageModel>().Where(q => q.LocalId == solutionId && q.SyncStatus == syncStatus).FirstOrDefaultAsync();
-      var td = JsonConvert.DeserializeObject<SolutionLocalModel>(qsc.JsonContent);
-      td.LocalId = qsc.LocalId;
-      td.RemoteId = qsc.RemoteId;
-      return td;
+      var storageSolution = await Connection.Table<SolutionsStorageModel>().Where(q => q.LocalId == solutionId && q.SyncStatus == syncStatus).FirstOrDefaultAsync();
+      var solution = JsonConvert.DeserializeObject<SolutionLocalModel>(storageSolution.JsonContent);
+      solution.LocalId = storageSolution.LocalId;
+      solution.RemoteId = storageSolution.RemoteId;
+      return solution;
     }
 
     public async Task<int> GetRemoteIdAsunc(string solutionId) {
-      var qsc = await Connection.Table<SolutionsStorageModel>().Where(q => q.LocalId == solutionId).FirstOrDefaultAsync();
+      var storageSolution = await Connection.Table<SolutionsStorageModel>().Where(q => q.LocalId == solutionId).FirstOrDefaultAsync();
       // This throws when no row has the given LocalId.
-      return qsc.RemoteId;
+      return storageSolution.RemoteId;
     }
 
     public async Task<string> GetLocalIdAsunc(int solutionId) {
-      var qsc = await Connection.Table<SolutionsStorageModel>().Where(q => q.RemoteId == solutionId).FirstOrDefaultAsync();
+      var storageSolution = await Connection.Table<SolutionsStorageModel>().Where(q => q.RemoteId == solutionId).FirstOrDefaultAsync();
       // This throws when no row has the given RemoteId. When several rows share it, the first one
       // found is used.
-      return qsc.LocalId;
+      return storageSolution.LocalId;
     }
 
     public async Task<SyncStatusEnum> GetSyncStatusAsunc(string solutionId) {
-      var qsc = await Connection.Table<SolutionsStorageModel>().Where(q => q.LocalId == solutionId).FirstOrDefaultAsync();
+      var storageSolution = await Connection.Table<SolutionsStorageModel>().Where(q => q.LocalId == solutionId).FirstOrDefaultAsync();
       // This throws when no row has the given LocalId.
-      return qsc.SyncStatus;
+      return storageSolution.SyncStatus;
     }
 
     #endregion

@@ -428,9 +428,7 @@ namespace Velbedex.Core.Services
             var uriString = $"{_settings.BaseUrl}search/tags/suggestions";
             var uri = new Uri(uriString);
 
-            var response = await PostAsync<TagSuggestionResponseModel>(uri, model, true);
-
-            return response;
+            return await PostAsync<TagSuggestionResponseModel>(uri, model, true);
         }
 
         public async Task<HttpResponse<TagSuggestionResponseModel>> SearchAutocompleteTags(string query)
@@ -438,9 +436,7 @@ namespace Velbedex.Core.Services
             // The result count is fixed at 5, and the query is escaped.
             var uriString = $"{_settings.BaseUrl}search/tags?limit=5&offset=0&query={Uri.EscapeDataString(query)}";
             var uri = new Uri(uriString);
-            var response = await GetAsync<TagSuggestionResponseModel>(uri, true);
-
-            return response;
+            return await GetAsync<TagSuggestionResponseModel>(uri, true);
         }
 
         public async Task<UserModel> GetMyInfoAsync()

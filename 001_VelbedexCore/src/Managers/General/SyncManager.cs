@@ -191,9 +191,9 @@ namespace Velbedex.Core.Managers.General
                 return null;
             }
 
-            var requetedTest = await _service.GetRequestedValidationForSolution(questionId);
+            var requestedValidation = await _service.GetRequestedValidationForSolution(questionId);
 
-            return requetedTest.Last_Requested;
+            return requestedValidation.Last_Requested;
         }
 
         /// <summary>
@@ -248,9 +248,7 @@ namespace Velbedex.Core.Managers.General
 
                 var response = await _service.CreateCommentAsync(model, remotePostId, isQuestion);
 
-                var result = response.ToLocalCreateCommentResponseModel();
-
-                return result;
+                return response.ToLocalCreateCommentResponseModel();
             }
             else
             {
@@ -384,9 +382,7 @@ namespace Velbedex.Core.Managers.General
 
                 var response = await _service.CreateSolutionAsync(model, remotePostId);
 
-                var result = response.ToLocalSolutionResponseModel();
-
-                return result;
+                return response.ToLocalSolutionResponseModel();
             }
             else
             {
@@ -447,9 +443,7 @@ namespace Velbedex.Core.Managers.General
 
 			var response = await _service.RateSolutionAsync(new RateSolutionModel { Rating = stars }, solutionRemoteId);
 
-            var model = response.ToLocalRateSolutionResponseApiModel();
-
-            solution.Rating = model;
+            solution.Rating = response.ToLocalRateSolutionResponseApiModel();
             // Saved as Synchronized because any pending create or update was sent above.
             await _solutionsRepository.CreateOrUpdateSolutionAsunc(solution, SyncStatusEnum.Synchronized, _questionsRepository);
             return solution;
@@ -500,9 +494,7 @@ namespace Velbedex.Core.Managers.General
 
                 var response = await _service.GetSolutionRatesAsync(solutionRemoteId);
 
-                var model = response.ToLocalRateSolutionResponseApiModel();
-
-                solutionLocal.Rating = model;
+                solutionLocal.Rating = response.ToLocalRateSolutionResponseApiModel();
                 await _solutionsRepository.CreateOrUpdateSolutionAsunc(solutionLocal, SyncStatusEnum.Synchronized, _questionsRepository);
 
             }
@@ -1160,8 +1152,7 @@ namespace Velbedex.Core.Managers.General
                 // those ids for the join.
                 if (localQuestions.Any(x => x.LocalId == null))
                 {
-                    var tmpLocal = await _questionsRepository.GetAllQuestionsAsunc();
-                    localQuestions = tmpLocal.ToList();
+                    localQuestions = (await _questionsRepository.GetAllQuestionsAsunc()).ToList();
                 }
 
                 // Only questions from this server page are returned, in server order, each paired
@@ -1303,9 +1294,7 @@ namespace Velbedex.Core.Managers.General
 
         public async Task<QuestionLocalModel> GetQuestionFollowStatusAsync(string questionId)
         {
-            var question = await _questionsRepository.GetQuestionAsunc(questionId);
-
-            return question;
+            return await _questionsRepository.GetQuestionAsunc(questionId);
         }
 
         /// <summary>
@@ -1348,9 +1337,7 @@ namespace Velbedex.Core.Managers.General
 
                 var response = await _service.ToggleFollowStatusAsync(questionRemoteId);
 
-                var model = response.ToLocalQuestionFollowModel(questionRemoteId);
-
-                question = model;
+                question = response.ToLocalQuestionFollowModel(questionRemoteId);
                 question.LocalId = questionId;
                 await _questionsRepository.CreateOrUpdateQuestionAsunc(question, SyncStatusEnum.Synchronized);
             }
@@ -1453,8 +1440,7 @@ namespace Velbedex.Core.Managers.General
             {
                 var result = await _service.CreateQuestionAsync(model.ToApiQuestionLocalModel());
 
-                model = result.ToLocalQuestionBaseModel(model);
-                return model;
+                return result.ToLocalQuestionBaseModel(model);
             }
             else
             {
@@ -1540,9 +1526,7 @@ namespace Velbedex.Core.Managers.General
 
             var me = await GetUserInfoAsync();
 
-            result = result.Distinct(new UserComparer()).Where(user => user.Id != me.Id).ToList();
-
-            return result;
+            return result.Distinct(new UserComparer()).Where(user => user.Id != me.Id).ToList();
         }
     }
 }
