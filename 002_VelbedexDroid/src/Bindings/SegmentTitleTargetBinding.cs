@@ -46,9 +46,9 @@ namespace Velbedex.Droid.Bindings {
             // Update flags exist only on ContentIndicatorTabLayout, so a plain TabLayout gets
             // titles alone.
             if(segmentTitle is ContentIndicatorTabLayout) {
-                var segmentTitleWithReductionStrategy = segmentTitle as ContentIndicatorTabLayout;
-                segmentTitleWithReductionStrategy.FirstTabUpdated = vm.IsFirstTitleUpdated;
-                segmentTitleWithReductionStrategy.SecondTabUpdated = vm.IsSecondTitleUpdated;
+                var contentIndicatorTabLayout = segmentTitle as ContentIndicatorTabLayout;
+                contentIndicatorTabLayout.FirstTabUpdated = vm.IsFirstTitleUpdated;
+                contentIndicatorTabLayout.SecondTabUpdated = vm.IsSecondTitleUpdated;
             }
 
             if (segmentTitle.TabCount > 2) {
@@ -66,9 +66,9 @@ namespace Velbedex.Droid.Bindings {
                 segmentTitle.GetTabAt(1).SetText(vm.SecondTitle);
 
                 if (segmentTitle is ContentIndicatorTabLayout) {
-                    var segmentTitleWithReductionStrategy = segmentTitle as ContentIndicatorTabLayout;
-                    segmentTitleWithReductionStrategy.FirstTabUpdated = vm.IsFirstTitleUpdated;
-                    segmentTitleWithReductionStrategy.SecondTabUpdated = vm.IsSecondTitleUpdated;
+                    var contentIndicatorTabLayout = segmentTitle as ContentIndicatorTabLayout;
+                    contentIndicatorTabLayout.FirstTabUpdated = vm.IsFirstTitleUpdated;
+                    contentIndicatorTabLayout.SecondTabUpdated = vm.IsSecondTitleUpdated;
                 }
 
                 if (segmentTitle.TabCount > 2) {

@@ -20,8 +20,7 @@ namespace Velbedex.Droid.Helpers {
         /// has run.
         /// </summary>
         public bool CheckIsAdmin() {
-            var result = _devicePolicyManager.IsAdminActive(_deviceAdmin);
-            return result;
+            return _devicePolicyManager.IsAdminActive(_deviceAdmin);
         }
 
         public SecurityStatus CheckPasswordSet() {

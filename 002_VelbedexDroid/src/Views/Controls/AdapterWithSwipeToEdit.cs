@@ -58,10 +58,10 @@ namespace Velbedex.Droid.Views.Controls
             }
             else if (starBar != null)
             {
-                var dataContext = view as IMvxDataConsumer;
-                if (dataContext != null && GetRecordIdDelegate != null)
+                var dataConsumer = view as IMvxDataConsumer;
+                if (dataConsumer != null && GetRecordIdDelegate != null)
                 {
-                    starBar.RecordId = GetRecordIdDelegate(dataContext.DataContext);
+                    starBar.RecordId = GetRecordIdDelegate(dataConsumer.DataContext);
                     starBar.StarTapedCommand = StarTappedCommand;
                 }
             }
@@ -69,11 +69,11 @@ namespace Velbedex.Droid.Views.Controls
             return view;
         }
 
-        void CloseEditableExcept(object item)
+        void CloseEditableExcept(object view)
         {
             foreach (var editableWrapper in _editableViews.Values)
             {
-                if (editableWrapper != item)
+                if (editableWrapper != view)
                 {
                     editableWrapper.EditableView.Close();
                 }
@@ -82,10 +82,10 @@ namespace Velbedex.Droid.Views.Controls
 
         public void OnClick(View view)
         {
-            var item = (view as IMvxDataConsumer);
-            if (item != null && OnItemClick != null)
+            var dataConsumer = (view as IMvxDataConsumer);
+            if (dataConsumer != null && OnItemClick != null)
             {
-                OnItemClick(item.DataContext);
+                OnItemClick(dataConsumer.DataContext);
             }
         }
 

@@ -29,7 +29,7 @@ namespace Velbedex.Droid.Views.Controls
         protected void Init()
         {
             var inflater = (Android.Views.LayoutInflater)(Context.GetSystemService("layout_inflater"));
-            LinearLayout linearLayout = (LinearLayout)inflater.Inflate(Resource.Layout.AddCommentToolbar, this);
+            inflater.Inflate(Resource.Layout.AddCommentToolbar, this);
         }
     }
 }

@@ -41,7 +41,7 @@ namespace Velbedex.Droid.Views.Controls
 
         private async Task UploadImageClicked()
         {
-            var uploadSourceTask = await Mvx.Resolve<IUserDialogs>().ActionSheetAsync(
+            var uploadSource = await Mvx.Resolve<IUserDialogs>().ActionSheetAsync(
                 LocalisationManager.GetString("filePicker_title"),
                 LocalisationManager.GetString("cancelButton_title"), null, default(System.Threading.CancellationToken?),
                 LocalisationManager.GetString("filePicker_photos"),
@@ -56,7 +56,7 @@ namespace Velbedex.Droid.Views.Controls
                 LocalisationManager.GetString("filePicker_browse") },this);
             alert.Create();
 
-            if (uploadSourceTask == LocalisationManager.GetString("filePicker_camera"))
+            if (uploadSource == LocalisationManager.GetString("filePicker_camera"))
             {
                 var fileName = string.Format("Velbedex_{0}.jpg", DateTime.Now.ToString("yyyy.MM.dd.HH:mm:ss"));
                 var dir = new Java.IO.File(Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, Android.OS.Environment.DirectoryDcim, "Velbedex"));
@@ -69,12 +69,12 @@ namespace Velbedex.Droid.Views.Controls
                 intent.PutExtra(MediaStore.ExtraOutput, capturedImageUri);
                 StartActivityForResult(intent, CameraIntentRequestCode);
             }
-            else if (uploadSourceTask == LocalisationManager.GetString("filePicker_photos"))
+            else if (uploadSource == LocalisationManager.GetString("filePicker_photos"))
             {
                 var intent = new Intent(Intent.ActionPick, MediaStore.Images.Media.ExternalContentUri);
                 StartActivityForResult(intent, PhotosIntentRequestCode);
             }
-            else if (uploadSourceTask == LocalisationManager.GetString("filePicker_browse"))
+            else if (uploadSource == LocalisationManager.GetString("filePicker_browse"))
             {
                 var intent = new Intent();
                 intent.SetType("*/*");

@@ -21,7 +21,7 @@ namespace Velbedex.Droid.Views.Controls
     public class BindableWebView : WebView
     {
         string _htmlContent;
-        string _hexBackground;
+        string _rgbaBackground;
 
         public int MaxHeight
         {
@@ -90,7 +90,7 @@ namespace Velbedex.Droid.Views.Controls
             Settings.JavaScriptEnabled = true;
             Settings.DomStorageEnabled = true;
             Settings.LoadsImagesAutomatically = true;
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 Settings.MixedContentMode = MixedContentHandling.AlwaysAllow;
             }
@@ -101,10 +101,10 @@ namespace Velbedex.Droid.Views.Controls
 
         internal void SetContentBackgroundColor(Android.Graphics.Color value)
         {
-             _hexBackground = string.Format(System.Globalization.CultureInfo.InvariantCulture, "rgba({0},{1},{2},{3:0.##})", value.R, value.G, value.B, value.A / 255.0);
-            if (!string.IsNullOrEmpty(_hexBackground))
+             _rgbaBackground = string.Format(System.Globalization.CultureInfo.InvariantCulture, "rgba({0},{1},{2},{3:0.##})", value.R, value.G, value.B, value.A / 255.0);
+            if (!string.IsNullOrEmpty(_rgbaBackground))
             {
-                EvaluateJavascript(string.Format("document.body.style.background = '{0}'", _hexBackground), null);
+                EvaluateJavascript(string.Format("document.body.style.background = '{0}'", _rgbaBackground), null);
             }
         }
 
@@ -136,9 +136,9 @@ namespace Velbedex.Droid.Views.Controls
         internal void TriggerBackgroundColor()
         {
             EvaluateJavascript("document.body.innerHTML = anchorme(document.body.innerHTML)", null);
-            if (!string.IsNullOrEmpty(_hexBackground))
+            if (!string.IsNullOrEmpty(_rgbaBackground))
             {
-                EvaluateJavascript(string.Format("document.body.style.background = '{0}'", _hexBackground), null);
+                EvaluateJavascript(string.Format("document.body.style.background = '{0}'", _rgbaBackground), null);
             }
         }
     }

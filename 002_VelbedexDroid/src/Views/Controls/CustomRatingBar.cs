@@ -89,10 +89,10 @@ namespace Velbedex.Droid.Views.Controls
         /// </summary>
         private void Star_Click(object sender, EventArgs e)
         {
-            var num = (sender as NumberedImageView).Number;
+            var number = (sender as NumberedImageView).Number;
             if (StarTapedCommand != null)
             {
-                StarTapedCommand.Execute(new StarsTapParameterModel() { Id = RecordId, Stars = num });
+                StarTapedCommand.Execute(new StarsTapParameterModel() { Id = RecordId, Stars = number });
             }
         }
 

@@ -14,18 +14,18 @@ namespace Velbedex.Droid.Views.Controls
         /// script.
         /// </summary>
         [Android.Webkit.JavascriptInterface, Java.Interop.Export]
-        public void MentionQuery(string param)
+        public void MentionQuery(string query)
         {
-            editor.OnMentioningUser(param);
+            editor.OnMentioningUser(query);
         }
 
         [Android.Webkit.JavascriptInterface, Java.Interop.Export]
-        public void MentionQuery(string param, int position)
+        public void MentionQuery(string query, int position)
         {
             // The position is set before the query is handled so the editor works with the cursor
             // where the mention was typed.
             editor.CursorPosition = position;
-            editor.OnMentioningUser(param);
+            editor.OnMentioningUser(query);
         }
     }
 }
