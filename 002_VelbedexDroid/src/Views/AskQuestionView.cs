@@ -95,8 +95,8 @@ namespace Velbedex.Droid.Views
             _autocompleteTagList = view.FindViewById<ClickableItemsLinearLayout>(Resource.Id.tagsSuggestionsScrollView);
             _rootLayout = view.FindViewById<RelativeLayout> (Resource.Id.rootLayout);
             _tagSearchEditText.Hint = LocalisationManager.GetString ("askNewQuestion_tags_tagsPlaceholder");
-            (view.FindViewById<Button>(Resource.Id.cancelButton) as TextView).Text = LocalisationManager.GetString("cancelButton_title");
-            (view.FindViewById<Button> (Resource.Id.addTagDoneButton) as TextView).Text = LocalisationManager.GetString("askNewQuestion_tag_doneButton");
+            view.FindViewById<Button>(Resource.Id.cancelButton).Text = LocalisationManager.GetString("cancelButton_title");
+            view.FindViewById<Button> (Resource.Id.addTagDoneButton).Text = LocalisationManager.GetString("askNewQuestion_tag_doneButton");
             _density = Resources.DisplayMetrics.Density;
             var statusBarHeight = 0;
             var resourceId = Resources.GetIdentifier("status_bar_height", "dimen", "android");
@@ -126,7 +126,7 @@ namespace Velbedex.Droid.Views
                     if (_lastCursorPosition * _density - _descriptionEditor.ScrollY > _descriptionEditor.Height / 2)
                         layoutParams.SetMargins(0, 0, 0, (int)(_descriptionEditor.Height - (_lastCursorPosition * _density - _descriptionEditor.ScrollY)));
                     else
-                        layoutParams.SetMargins(0, (int)(_lastCursorPosition * _density - _descriptionEditor.ScrollY + (37)), 0, 0);
+                        layoutParams.SetMargins(0, (int)(_lastCursorPosition * _density - _descriptionEditor.ScrollY + 37), 0, 0);
 
                     _mentionedUsersScrollView.LayoutParameters = layoutParams;
                 }
@@ -145,19 +145,19 @@ namespace Velbedex.Droid.Views
             _descriptionEditor.MentioningUser += WebViewEditor_MentioningUser;
             _searchEditText.TextChanged += SearchTextChanged;
             _searchEditText.AfterTextChanged += _searchEditText_AfterTextChanged;
-            var result = new AdapterToCancelAttachment(BindingContext as IMvxAndroidBindingContext);
-            result.ItemTemplateId = Resource.Layout.xfile_item;
-            _fileGroup.Adapter = result;
+            var fileAdapter = new AdapterToCancelAttachment(BindingContext as IMvxAndroidBindingContext);
+            fileAdapter.ItemTemplateId = Resource.Layout.xfile_item;
+            _fileGroup.Adapter = fileAdapter;
 
             var adapter = new AdapterToCancelTag(BindingContext as IMvxAndroidBindingContext);
             adapter.ItemTemplateId = Resource.Layout.cell_edit_tag_question;
             _tagGroup.Adapter = adapter;
 
-            ((_mentionedUsersList.Adapter as AdapterWithSwipeToEdit).CanEditRowDelegate) = (i) =>
+            (_mentionedUsersList.Adapter as AdapterWithSwipeToEdit).CanEditRowDelegate = (i) =>
             {
                 return false;
             };
-            ((_autocompleteTagList.Adapter as AdapterWithSwipeToEdit).CanEditRowDelegate) = (i) =>
+            (_autocompleteTagList.Adapter as AdapterWithSwipeToEdit).CanEditRowDelegate = (i) =>
             {
                 return false;
             };
@@ -230,8 +230,8 @@ namespace Velbedex.Droid.Views
 
             var bindingSet = this.CreateBindingSet<AskQuestionView, AskQuestionViewModel>();
 
-            bindingSet.Bind(result).For(v => v.ItemsSource).To(vm => vm.EditFilesList);
-            bindingSet.Bind(result).For(v => v.CancelAttachmentCommand).To(vm => vm.RemoveFileCommand);
+            bindingSet.Bind(fileAdapter).For(v => v.ItemsSource).To(vm => vm.EditFilesList);
+            bindingSet.Bind(fileAdapter).For(v => v.CancelAttachmentCommand).To(vm => vm.RemoveFileCommand);
             bindingSet.Bind(adapter).For(v => v.ItemsSource).To(vm => vm.EditTagsList);
             bindingSet.Bind(adapter).For(v => v.CancelTagCommand).To(vm => vm.RemoveTagCommand);
 
@@ -250,7 +250,7 @@ namespace Velbedex.Droid.Views
             view.AddOnLayoutChangeListener(this);
         }
 
-        protected override void OnActivityResult(int requestCode, [Android.Runtime.GeneratedEnum] Android.App.Result resultCode, Android.Content.Intent data)
+        protected override void OnActivityResult(int requestCode, [Android.Runtime.GeneratedEnum] Result resultCode, Android.Content.Intent data)
         {
             base.OnActivityResult(requestCode, resultCode, data);
 
@@ -290,7 +290,7 @@ namespace Velbedex.Droid.Views
                 if (_descriptionEditor.CursorPosition * _density - _descriptionEditor.ScrollY > _descriptionEditor.Height/2)
                     layoutParams.SetMargins(0, 0, 0, (int)(_descriptionEditor.Height- (_descriptionEditor.CursorPosition * _density - _descriptionEditor.ScrollY)));
                 else
-                layoutParams.SetMargins(0, (int)(_descriptionEditor.CursorPosition * _density - _descriptionEditor.ScrollY + (37)), 0, 0);
+                layoutParams.SetMargins(0, (int)(_descriptionEditor.CursorPosition * _density - _descriptionEditor.ScrollY + 37), 0, 0);
 
                 _mentionedUsersScrollView.LayoutParameters = layoutParams;
             });
@@ -381,9 +381,8 @@ namespace Velbedex.Droid.Views
 
         void EditTagList_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            // Ten matches the MaxRowsCount used elsewhere, and the counter turns red at exactly
-            // ten tags.
-            ChangeCountLabelTextStyle(_tagsCountTextView, ViewModel.EditTagsList.Count == 10);
+            // The counter turns red at exactly MaxTagsCount tags.
+            ChangeCountLabelTextStyle(_tagsCountTextView, ViewModel.EditTagsList.Count == Core.Helpers.Constants.MaxTagsCount);
         }
 
         /// <summary>

@@ -164,7 +164,7 @@ namespace Velbedex.Droid.Views
 
         protected virtual string Serialize(MvxViewModelRequest toSerialise)
         {
-            var serialiser = new MvvmCross.Core.Parse.StringDictionary.MvxViewModelRequestCustomTextSerializer();
+            var serialiser = new MvxViewModelRequestCustomTextSerializer();
             return serialiser.SerializeObject(toSerialise);
         }
 
@@ -247,7 +247,7 @@ namespace Velbedex.Droid.Views
             AccentColor = Resources.GetColor(Resource.Color.accentColor);
             DarkAccentColor = Resources.GetColor(Resource.Color.darkAccentColor);
 
-            if ((int)Android.OS.Build.VERSION.SdkInt >= (int)Android.OS.BuildVersionCodes.Lollipop)
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Lollipop)
             {
                 Window.AddFlags(WindowManagerFlags.DrawsSystemBarBackgrounds);
                 Window.SetStatusBarColor(Color.White);
@@ -398,15 +398,15 @@ namespace Velbedex.Droid.Views
 
             // This dialog style becomes the default for every Acr.UserDialogs dialog type shown
             // afterwards.
-            const int styleColor = Resource.Style.CliffordDeluxeDialogTheme;
+            const int dialogStyleId = Resource.Style.CliffordDeluxeDialogTheme;
 
-            AlertConfig.DefaultAndroidStyleId = styleColor;
-            PromptConfig.DefaultAndroidStyleId = styleColor;
-            ConfirmConfig.DefaultAndroidStyleId = styleColor;
-            ActionSheetConfig.DefaultAndroidStyleId = styleColor;
-            DatePromptConfig.DefaultAndroidStyleId = styleColor;
-            TimePromptConfig.DefaultAndroidStyleId = styleColor;
-            LoginConfig.DefaultAndroidStyleId = styleColor;
+            AlertConfig.DefaultAndroidStyleId = dialogStyleId;
+            PromptConfig.DefaultAndroidStyleId = dialogStyleId;
+            ConfirmConfig.DefaultAndroidStyleId = dialogStyleId;
+            ActionSheetConfig.DefaultAndroidStyleId = dialogStyleId;
+            DatePromptConfig.DefaultAndroidStyleId = dialogStyleId;
+            TimePromptConfig.DefaultAndroidStyleId = dialogStyleId;
+            LoginConfig.DefaultAndroidStyleId = dialogStyleId;
         }
 
         private void CloseButton_Click(object sender, EventArgs e)
@@ -462,9 +462,9 @@ namespace Velbedex.Droid.Views
         /// Whichever value is passed, the panel replaces content_frame and is added to the back
         /// stack. A value outside 0 to 2 only refreshes the offline banner.
         /// </summary>
-        public void NavigationItemSelected(int isQuestions)
+        public void NavigationItemSelected(int tabIndex)
         {
-            if (isQuestions == 0)
+            if (tabIndex == 0)
             {
                 var questionsFragment = Activator.CreateInstance(typeof(QuestionsView)) as MvxFragment;
                 questionsFragment.ViewModel = _viewModel.QuestionsViewModel;
@@ -478,7 +478,7 @@ namespace Velbedex.Droid.Views
                 SupportActionBar.Hide();
             }
 
-            if (isQuestions == 2)
+            if (tabIndex == 2)
             {
                 var notificationsFragment = Activator.CreateInstance(typeof(NotificationsView)) as MvxFragment;
                 notificationsFragment.ViewModel = _viewModel.NotificationsViewModel;
@@ -491,7 +491,7 @@ namespace Velbedex.Droid.Views
                 Title = "Notifications";
             }
 
-            if (isQuestions == 1)
+            if (tabIndex == 1)
             {
                 var homeFragment = Activator.CreateInstance(typeof(HomeView)) as MvxFragment;
                 homeFragment.ViewModel = _viewModel.HomeViewModel;
@@ -607,7 +607,7 @@ namespace Velbedex.Droid.Views
             _loadingMoreAnimation.SetPadding(0, (int)total.GetValueOrDefault(0), 0, 0);
         }
 
-        void InitLoadingAnimation(Android.Views.View view)
+        void InitLoadingAnimation(View view)
         {
             var webView = (Android.Webkit.WebView)view.FindViewById(Resource.Id.loadingMoreAnimation);
 

@@ -73,7 +73,7 @@ namespace Velbedex.Droid.Views
         {
         }
 
-        public override global::Android.Views.View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             // With no view model attached, one is rebuilt from the stored request and the last
             // selected tab is restored from the saved state, defaulting to the first tab.
@@ -120,7 +120,7 @@ namespace Velbedex.Droid.Views
                 }
             });
 
-            _actionBar = (ActionBar)((AppCompatActivity)Activity).SupportActionBar;
+            _actionBar = ((AppCompatActivity)Activity).SupportActionBar;
             _actionBar.Show();
 			_actionBar.DisplayOptions = ActionBar.DisplayShowCustom | ActionBar.DisplayHomeAsUp;
 			// Elevation is only available from Lollipop on; zero removes the shadow so the bar
@@ -129,8 +129,7 @@ namespace Velbedex.Droid.Views
                _actionBar.Elevation = 0;
             
 
-            var rootView = (Activity)Activity;
-            var rootLayout = (ViewGroup)rootView.Window.DecorView.RootView;
+            var rootLayout = (ViewGroup)Activity.Window.DecorView.RootView;
             // The menu popup is added to the window's root view so it draws above the fragment and
             // action bar; OnDestroyView removes it again.
             _menuView = this.BindingInflate(Resource.Layout.ModalMorePopupView, null);
@@ -180,7 +179,7 @@ namespace Velbedex.Droid.Views
             _adapter = _solutionlistView.Adapter as AdapterWithSwipeToEdit;
             _adapter.CanEditRowDelegate = (element) => _viewModel.CanEditSolution(element as SolutionLocalModel);
             _adapter.GetRecordIdDelegate = (item) => (item as SolutionLocalModel).LocalId;
-            var _adapter_attachMents = _attachmentslistView.Adapter as MvxRecyclerAdapter;
+            var attachmentsAdapter = _attachmentslistView.Adapter as MvxRecyclerAdapter;
             
             _tabLayout = view.FindViewById<TabLayout>(Resource.Id.tabLayout);
             _stickedTabs = view.FindViewById<TabLayout>(Resource.Id.stickedTabLayout);
@@ -225,7 +224,7 @@ namespace Velbedex.Droid.Views
             set.Bind(_adapter).For(context => context.EditCommand).To(viewModel => viewModel.EditCommand);
             set.Bind(_adapter).For(context => context.StarTappedCommand).To(viewModel => viewModel.RateSolutionCommand);
             set.Bind(_adapter).For(context => context.ItemsSource).To(viewModel => viewModel.Solutions).WithClearBindingKey(_clearKey);
-            set.Bind(_adapter_attachMents).For(context => context.ItemsSource).To(viewModel => viewModel.Attachments);
+            set.Bind(attachmentsAdapter).For(context => context.ItemsSource).To(viewModel => viewModel.Attachments);
             // The click behaviour is chosen once from the count at creation time; a later tab
             // switch to Answers always binds straight navigation.
             if (ViewModel.Solutions.Count > 1)
@@ -297,14 +296,14 @@ namespace Velbedex.Droid.Views
             var intent = new Intent();
             intent.SetAction(Intent.ActionView);
             File attachment = new File(pathToFile);
-            intent.SetDataAndType((Uri.FromFile(attachment)), mimeType);
+            intent.SetDataAndType(Uri.FromFile(attachment), mimeType);
             // A chooser lets the user pick which app opens the file type.
             intent = Intent.CreateChooser(intent, "Open file");
             TaskStackBuilder stackBuilder = TaskStackBuilder.Create(Context);
             stackBuilder.AddNextIntentWithParentStack(intent);
             // Request code 10 with UpdateCurrent means each download replaces the pending intent
             // from the previous one rather than adding a new one.
-            PendingIntent resultPendingIntent = stackBuilder.GetPendingIntent(10,(int) (PendingIntentFlags.UpdateCurrent));
+            PendingIntent resultPendingIntent = stackBuilder.GetPendingIntent(10,(int)PendingIntentFlags.UpdateCurrent);
             var builder = new NotificationCompat.Builder(Context).SetAutoCancel(true).SetContentIntent(resultPendingIntent).SetContentTitle("File downloaded")
                 .SetSmallIcon(Android.Resource.Drawable.StatSysDownload).SetContentText(System.IO.Path.GetFileName(pathToFile));
             NotificationManager notificationManager = (NotificationManager)Context.GetSystemService(Context.NotificationService);

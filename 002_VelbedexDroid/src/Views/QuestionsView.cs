@@ -52,7 +52,7 @@ namespace Velbedex.Droid.Views
 		{
 			get
 			{
-				return (QuestionsViewModel)ViewModel;
+				return ViewModel;
 			}
 		}
 
@@ -71,7 +71,7 @@ namespace Velbedex.Droid.Views
 
 			// Right edge of the last tab strip child; compared with the scroll position plus the
 			// tab strip's width to tell whether the last tab is fully shown.
-			var lastTabOffest	= ((ViewGroup)_tabs).GetChildAt(((ViewGroup)_tabs).ChildCount - 1).Right;
+			var lastTabOffest	= _tabs.GetChildAt(_tabs.ChildCount - 1).Right;
 			var scrollWith 		= _tabs.Width;
 
 			// if first tab is full right on the screen -  hide 
@@ -251,8 +251,8 @@ namespace Velbedex.Droid.Views
 			// Both counts drop one. A load fires only once the list holds more items than at the
 			// last request, so one end-of-list position triggers a single LoadMoreQuestions.
 			var total = e.TotalItemCount - 1;
-			var dx = e.FirstVisibleItem - 1;
-			if (total > loadingCount && dx > total - e.VisibleItemCount - 1)
+			var firstVisibleItem = e.FirstVisibleItem - 1;
+			if (total > loadingCount && firstVisibleItem > total - e.VisibleItemCount - 1)
 			{
 				// Remembers the item count at this request; it resets to 0 on refresh or category
 				// change so a new list can load again.

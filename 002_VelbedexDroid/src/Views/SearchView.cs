@@ -53,10 +53,10 @@ namespace Velbedex.Droid.Views
         EditText SearchTextBox;
         Button addQuestionButton;
 
-        Android.Graphics.Color lightBlue;
-        Android.Graphics.Color tintGreyColor;
-        Android.Graphics.Color tintWhiteColor;
-        Android.Graphics.Color buttonDisabledColor;
+        Color lightBlue;
+        Color tintGreyColor;
+        Color tintWhiteColor;
+        Color buttonDisabledColor;
 
         AddQuestionToolbar bottomBar;
         View view;
@@ -121,7 +121,7 @@ namespace Velbedex.Droid.Views
 
             bottomPanel = view.FindViewById<RelativeLayout>(Resource.Id.bottomPanel);
             addQuestionButton = view.FindViewById<Button>(Resource.Id.postQuestionButton);
-            bottomBar = (AddQuestionToolbar)view.FindViewById<AddQuestionToolbar>(Resource.Id.bottomNav);
+            bottomBar = view.FindViewById<AddQuestionToolbar>(Resource.Id.bottomNav);
 
 
             backButton = view.FindViewById<ImageView>(Resource.Id.searchView_backButton);
@@ -166,7 +166,7 @@ namespace Velbedex.Droid.Views
 
             searchLayout = view.FindViewById<LinearLayout>(Resource.Id.searchLayout);
             // Elevation and status bar colour exist only from API 21 on.
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 searchLayout.Elevation = 4;
                 Activity.Window.SetStatusBarColor(Resources.GetColor(Resource.Color.backgroundColor));
@@ -178,15 +178,15 @@ namespace Velbedex.Droid.Views
             var searchButton = Activity.FindViewById<ImageView>(Resource.Id.searchNavigationBarButton);
             var menuButton = Activity.FindViewById<ImageView>(Resource.Id.menuNavigationBarButton);
             var closeSearchButton = Activity.FindViewById<ImageView>(Resource.Id.searchViewNavigationBarCloseButton);
-            var _searchToolbarSubtitle = Activity.FindViewById<TextView>(Resource.Id.searchViewNavigationBarTitle);
+            var searchToolbarSubtitle = Activity.FindViewById<TextView>(Resource.Id.searchViewNavigationBarTitle);
 
             tintWhiteColor = Resources.GetColor(Resource.Color.tintWhiteColor);
             title.SetTextColor(tintGreyColor);
             toolbarSubtitle.SetTextColor(tintGreyColor);
-            _searchToolbarSubtitle.SetTextColor(tintWhiteColor);
-            ((ImageView)searchButton).SetColorFilter(tintGreyColor);
-            ((ImageView)menuButton).SetColorFilter(tintGreyColor);
-            ((ImageView)closeSearchButton).SetColorFilter(tintWhiteColor);
+            searchToolbarSubtitle.SetTextColor(tintWhiteColor);
+            searchButton.SetColorFilter(tintGreyColor);
+            menuButton.SetColorFilter(tintGreyColor);
+            closeSearchButton.SetColorFilter(tintWhiteColor);
 
             _tagTextEdit = view.FindViewById<CustomMaterialEdit>(Resource.Id.custom_text_edit);
             _tagTextEdit.Hint = LocalisationManager.GetString("askNewQuestion_tags_tagsPlaceholder");
@@ -382,8 +382,7 @@ namespace Velbedex.Droid.Views
 
             var widthInPx = CalculateWidth(title, "Roboto-Regular", 14);
 
-            var width = (int)widthInPx + (int)(19 * Resources.DisplayMetrics.Density);
-            return width;
+            return (int)widthInPx + (int)(19 * Resources.DisplayMetrics.Density);
         }
 
         View GetLastItemView()
@@ -412,8 +411,7 @@ namespace Velbedex.Droid.Views
 
             // The measured text width plus 19dp of padding; on a density of 3.0 that adds 57
             // pixels.
-            var width = (int)widthInPx + (int)(19 * Resources.DisplayMetrics.Density);
-            return width;
+            return (int)widthInPx + (int)(19 * Resources.DisplayMetrics.Density);
         }
 
         View TagCollectionGetView(int index)
@@ -434,7 +432,7 @@ namespace Velbedex.Droid.Views
         public double CalculateWidth(string text, string fontFamilly, double fontSize)
         {
             var bounds = new Rect();
-            var _textView = new TextView(Context) { TextSize = (float)fontSize };
+            var textView = new TextView(Context) { TextSize = (float)fontSize };
 
             // Empty or null text measures as zero, so the item width comes only from the padding
             // added by the caller.
@@ -443,7 +441,7 @@ namespace Velbedex.Droid.Views
                 return 0;
             }
 
-            _textView.Paint.GetTextBounds(text, 0, text.Length, bounds);
+            textView.Paint.GetTextBounds(text, 0, text.Length, bounds);
             return bounds.Width();
         }
 
@@ -458,8 +456,7 @@ namespace Velbedex.Droid.Views
 
             var widthInPx = CalculateWidth(title, "Roboto-Regular", 14);
 
-            var width = (int)widthInPx + (int)(19 * Resources.DisplayMetrics.Density);
-            return width;
+            return (int)widthInPx + (int)(19 * Resources.DisplayMetrics.Density);
         }
 
         void _searchViewModel_UserMentioned(object sender, UserModel e)
@@ -700,7 +697,7 @@ namespace Velbedex.Droid.Views
         /// </summary>
         void LayoutToSearch()
         {
-            ChangeStautsBarColor(Android.Graphics.Color.White);
+            ChangeStautsBarColor(Color.White);
 
             // A new LayoutParams copied from the current one, since changing margins on the
             // existing object would not request a new layout.
@@ -727,15 +724,15 @@ namespace Velbedex.Droid.Views
                 LeftMargin = (int)(16 * density)
             };
 
-            (searchLayout.LayoutParameters as Android.Widget.RelativeLayout.LayoutParams).AddRule(LayoutRules.CenterInParent);
+            (searchLayout.LayoutParameters as RelativeLayout.LayoutParams).AddRule(LayoutRules.CenterInParent);
         }
 
         /// <summary>
         /// Status bar colour can only be set from API 21 on; on older versions this does nothing.
         /// </summary>
-        void ChangeStautsBarColor(Android.Graphics.Color color)
+        void ChangeStautsBarColor(Color color)
         {
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 Activity.Window.SetStatusBarColor(color);
             }
@@ -746,7 +743,7 @@ namespace Velbedex.Droid.Views
             base.OnResume();
             // The status bar belongs to the activity, so returning to this screen restores the
             // colour matching the current mode.
-            ChangeStautsBarColor(ViewModel.IsInSearchMode ? Android.Graphics.Color.White : Resources.GetColor(Resource.Color.backgroundColor));
+            ChangeStautsBarColor(ViewModel.IsInSearchMode ? Color.White : Resources.GetColor(Resource.Color.backgroundColor));
         }
 
         /// <summary>

@@ -34,7 +34,7 @@ namespace Velbedex.Droid.Views
         {
             base.OnDetach();
             // ActionBar.Elevation exists only from API 21.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 _actionBar.Elevation = 0f;
             }

@@ -67,7 +67,7 @@ namespace Velbedex.Droid.Views
         {
             // Only the last extension counts, without its dot: "report.final.pdf" gives "pdf". A
             // path with no extension gives an empty string, and the lookup may return null.
-            var mimeType = Android.Webkit.MimeTypeMap.Singleton.GetMimeTypeFromExtension(System.IO.Path.GetExtension(pathToFile).Replace(".", string.Empty));
+            var mimeType = MimeTypeMap.Singleton.GetMimeTypeFromExtension(System.IO.Path.GetExtension(pathToFile).Replace(".", string.Empty));
             var intent = new Intent();
             intent.SetAction(Intent.ActionView);
 
@@ -226,7 +226,7 @@ namespace Velbedex.Droid.Views
             loadingAnimationWebView.Settings.JavaScriptEnabled = true;
             loadingAnimationWebView.Settings.DomStorageEnabled = true;
             loadingAnimationWebView.Settings.LoadsImagesAutomatically = true;
-            loadingAnimationWebView.SetWebChromeClient(new Android.Webkit.WebChromeClient());
+            loadingAnimationWebView.SetWebChromeClient(new WebChromeClient());
             loadingAnimationWebView.LoadUrl("file:///android_asset/loading_animation_question.html");
             // The loading animation's touches go through the same three gesture detectors as the
             // rest of the screen.
@@ -260,7 +260,7 @@ namespace Velbedex.Droid.Views
         object _clearKey = new object();
         private static readonly int FileDownloadedNotificationId = 1001;
 
-        bool cm(object element)
+        bool CanEditComment(object element)
         {
             return _viewModel.CanEditComment(element as CommentLocalModel);
         }
